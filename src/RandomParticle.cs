@@ -1,0 +1,48 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Spawns a random child particle system at a random spot inside this rect, with a firework sound,
+/// on a repeating random delay.
+/// </summary>
+public class RandomParticle : MonoBehaviour {
+	private RectTransform m_rectTransform;
+	private ParticleSystem[] m_particleSystems;
+
+	private AudioClip audioClip;
+	private AudioSource audioSource;
+
+	public float periodMin = 1;
+	public float periodMax = 1;
+
+	// Use this for initialization
+	void Start () {
+		audioClip = Resources.Load("FireWork", typeof(AudioClip)) as AudioClip;
+		audioSource = gameObject.AddComponent<AudioSource> ();
+		audioSource.volume = 1f;
+		m_rectTransform = GetComponent<RectTransform> ();
+		m_particleSystems = transform.GetComponentsInChildren<ParticleSystem> (true);
+		// The first burst waits between 0 and periodMax so several emitters started together do
+		// not fire in step.
+		StartCoroutine(generateParticle(Random.Range(0, periodMax)));
+	}
+
+	IEnumerator generateParticle(float second) {
+		yield return new WaitForSeconds(second);
+		generateParticle ();
+		StartCoroutine(generateParticle(Random.Range(periodMin, periodMax)));
+	}
+	void generateParticle() {
+		ParticleSystem particleSystem = UniGOFunc.Instantiate (m_particleSystems [Random.Range (0, m_particleSystems.Length)].transform, transform).GetComponent<ParticleSystem> ();
+		// One lerp factor for both axes, so bursts always fall on the rect's diagonal from min to
+		// max.
+		Vector2 point = Vector2.Lerp (m_rectTransform.rect.min, m_rectTransform.rect.max, Random.Range (0f, 1f));
+		particleSystem.transform.position = m_rectTransform.TransformPoint (point);
+		particleSystem.gameObject.SetActive (true);
+		audioSource.PlayOneShot (audioClip);
+		// Destroys only the ParticleSystem component after 2 seconds; the cloned GameObject stays
+		// in the hierarchy.
+		Destroy(particleSystem, 2);
+	}
+}

@@ -1,0 +1,21 @@
+public interface ScoreBarInterface{
+	void addScore(int a, UnityEngine.Vector2 b);
+	void initValue(int a);
+}
+
+public class ScoreBarController : UnityEngine.MonoBehaviour, ScoreBarInterface {
+	private UnityEngine.UI.Text scoreText;
+
+	void Awake () {
+		scoreText = transform.Find ("Value").GetComponent<UnityEngine.UI.Text> ();
+	}
+
+	public void initValue(int newScore){
+		scoreText.text = newScore.ToString ();
+	}
+
+	public void addScore(int scoreValue, UnityEngine.Vector2 originPosition){
+		scoreText.text = (int.Parse(scoreText.text) + scoreValue).ToString ();
+	}
+
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Placeholder with no behaviour.
+/// </summary>
+public class SuperArrowItem : MonoBehaviour {
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
