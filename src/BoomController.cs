@@ -13,7 +13,7 @@ public class BoomController : MonoBehaviour {
         audioSource.volume = 0.6f;
         TriggerEnterExitCallback2D trigger = gameObject.AddComponent<TriggerEnterExitCallback2D>();
         trigger.ignoreTags = ignoreTags;
-        trigger.boomCollisionEvent.AddListener(new UnityAction<GameObject, Collider2D>(OnBoomCollision));
+        trigger.onTriggerEnter.AddListener(new UnityAction<GameObject, Collider2D>(OnBoomCollision));
     }
     /// <summary>
     /// Trigger colliders are ignored. The flag makes the bomb explode only once, even if several

@@ -184,7 +184,7 @@ public class BowController : MonoBehaviour {
 		// Moves the new arrow ahead of the loaded arrow by one arrow length along its own x axis.
 		newArrow.position = arrow.position + newArrow.TransformVector(new Vector2(newArrow.rect.max.x - newArrow.rect.min.x, 0));
 		
-		newArrow.gameObject.AddComponent<TriggerEnterExitCallback2D>().lo.AddListener(OnArrowTriggerEnter);
+		newArrow.gameObject.AddComponent<TriggerEnterExitCallback2D>().onTriggerEnter.AddListener(OnArrowTriggerEnter);
 		
 		Collider2D c = newArrow.GetComponent<Collider2D>();
 		// The arrow ignores the listed colliders and the owner's own shield, so it cannot hit

@@ -181,7 +181,7 @@ public class DragConsoleController : MonoBehaviour {
         inDragging = true;
 
         Vector2 v2 = v;
-        if(!archerCharacter.isFrozen)
+        if(!archerCharacter.frozen)
         {
             showContent(true);
         }
@@ -219,7 +219,7 @@ public class DragConsoleController : MonoBehaviour {
         // Power rv.x runs from 0 to 1, so force runs from minForce to minForce + maxForce. With
         // the defaults, a drag of 175 gives power 0.5 and force 400.
         float force = minForce + rv.x * maxForce;
-        if (!archerCharacter.isFrozen && onShootable != null)
+        if (!archerCharacter.frozen && onShootable != null)
         {
             // A drag shorter than minimumDragDistance sends force -1, which the bow treats as a
             // tap and not a shot. The NaN vector carries no target.
@@ -257,7 +257,7 @@ public class DragConsoleController : MonoBehaviour {
         animator.SetBool("shootable", v3.magnitude >= minimumDragDistance);
 
         Vector2 rv = getValue((Vector2)v3);
-        if (!archerCharacter.isFrozen && onDragging != null)
+        if (!archerCharacter.frozen && onDragging != null)
         {
             // Drags shorter than 0.1 send no aim update, so a tiny jitter does not move the bow.
             if ((v1 - v2).magnitude >= 0.1f)

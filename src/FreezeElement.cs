@@ -10,7 +10,7 @@ public class FreezeElement : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		archer = transform.parent.GetComponent<StickmanArcherCharacter> ();
-		archer.isFreeze = true;
+		archer.frozen = true;
 
 		Vector3 archerScale = archer.archer.transform.localScale;
 		// A negative x scale means the archer faces left, so the effect's scale and x offset are
@@ -24,12 +24,12 @@ public class FreezeElement : MonoBehaviour {
 	}
 
 	public void destroy() {
-		// Guards against a second call, so isFreeze is cleared only once.
+		// Guards against a second call, so frozen is cleared only once.
 		if (isDestroy) {
 			return;
 		}
 		isDestroy = true;
-		archer.isFreeze = false;
+		archer.frozen = false;
 		Destroy (gameObject);
 	}
 }

@@ -65,7 +65,7 @@ public class PlayingSceneController : MonoBehaviour
         StickmanArcherCharacter player = Instantiate(playerPrefab, playerPrefab.parent).GetComponentInChildren<StickmanArcherCharacter>(true);
         // Keeps the new copy at the prefab's sibling index so it draws in the same order.
         player.transform.parent.SetSiblingIndex(playerPrefab.GetSiblingIndex());
-        player.GetComponentInChildren<HealthController>().onDie.AddListener(this.onPlayerDie);
+        player.GetComponentInChildren<HealthController>(true).onDie.AddListener(this.onPlayerDie);
         player.transform.parent.gameObject.SetActive(true);
         // A respawn, not the first spawn: removes the dead body and dead StickmanA archers, then
         // gives a five-second shield.
@@ -118,7 +118,7 @@ public class PlayingSceneController : MonoBehaviour
         {
             this.moveStickarcher(this.player);
             // The hidden prefab gets the same movement so archers respawned from it already move.
-            this.moveStickarcher(playerPrefab.GetComponentInChildren<StickmanArcherCharacter>());
+            this.moveStickarcher(playerPrefab.GetComponentInChildren<StickmanArcherCharacter>(true));
         }
 
         //change AI

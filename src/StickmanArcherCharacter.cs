@@ -203,10 +203,10 @@ public class StickmanArcherCharacter : MonoBehaviour {
 		if (!archer.alive)
 			return false;
 		// Values above 100 mark an active super arrow, so a second pickup does nothing until the
-		// bow speed drops again.
-		if (archer.bow.chargeSpeed > 100)
+		// bow's me drops again.
+		if (archer.bow.me > 100)
 			return false;
-		archer.bow.chargeSpeed = 200;
+		archer.bow.me = 200;
 		return true;
 	}
 

@@ -25,7 +25,7 @@ public class TwoPlayerAutomaticRespawn : MonoBehaviour {
 		yield return new WaitForSeconds(time);
 
 		var player = UniGOFunc.Instantiate (respawnPoints [point], transform);
-		var character = player.GetComponentInChildren<StickmanArcherCharacter>();
+		var character = player.GetComponentInChildren<StickmanArcherCharacter>(true);
 		var generateArea = player.Find ("GenerateArea").GetComponent<RectTransform>();
 		var generatePosition = getRandomPosition (generateArea, character.GetComponent<RectTransform> ());
 		character.transform.position = generatePosition;

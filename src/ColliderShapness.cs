@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class ColliderShapness : MonoBehaviour {
+	public float sharpness = 1;
+}
