@@ -21,10 +21,11 @@ static class Program
                 case "key": Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); break;
                 case "wait": Host.Run(N(w[1])); break;
                 case "show": Host.Show(w.Length > 1 ? w[1] : null); break;
-                case "quit": return 0;
+                case "quit": PlayerPrefs.Save(); return 0;
                 default: Console.WriteLine("commands: tap PATH | drag PATH X1 Y1 X2 Y2 | key NAME | wait SECONDS | show [PATH] | quit"); break;
             }
         }
+        PlayerPrefs.Save();
         return 0;
     }
 

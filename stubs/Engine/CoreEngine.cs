@@ -179,7 +179,6 @@ namespace UnityEngine
         internal static void ScheduleDestroy(Object obj, float delay)
         {
             pendingDestroy.Add(new KeyValuePair<Object, float>(obj, delay > 0 ? Time.time + delay : -1));
-            if (!inFrame && delay <= 0) DestroyNow(obj);
         }
         internal static void DestroyNow(Object obj)
         {

@@ -3,9 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace UnityEngine
 {
@@ -43,11 +44,10 @@ namespace UnityEngine
             return Values.TryGetValue(key, out var v) ? v : defaultValue;
         }
 
-        // Written through at once: the headless host has no application-quit save as Unity does.
+        // Kept in memory until Save, which the player also calls when it ends, as Unity saves on quit.
         public static void SetInt(string key, int value)
         {
             Values[key] = value;
-            Save();
         }
 
         public static void Save()
@@ -61,141 +61,22 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        static IEnumerable<FieldInfo> Fields(Type type)
-        {
-            foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
-                if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && (f.FieldType == typeof(string) || f.FieldType == typeof(bool)
-                    || f.FieldType == typeof(int) || f.FieldType == typeof(float) || f.FieldType == typeof(double)))
-                    yield return f;
-        }
+        // Public fields only; infinity goes out as "Infinity" and comes back.
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true, NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals };
 
-        // Infinity and NaN are written as the bare words Infinity, -Infinity and NaN, and read back.
-        public static string ToJson(object obj)
-        {
-            if (obj == null) return "";
-            var s = new StringBuilder("{");
-            foreach (var f in Fields(obj.GetType()))
-            {
-                if (s.Length > 1) s.Append(',');
-                s.Append('"').Append(f.Name).Append("\":");
-                object v = f.GetValue(obj);
-                if (f.FieldType == typeof(string)) WriteString(s, (string)v ?? "");
-                else if (v is bool b) s.Append(b ? "true" : "false");
-                else s.Append(((IFormattable)v).ToString(null, CultureInfo.InvariantCulture));
-            }
-            return s.Append('}').ToString();
-        }
+        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
 
-        static void WriteString(StringBuilder s, string v)
-        {
-            s.Append('"');
-            foreach (char c in v)
-            {
-                if (c == '"' || c == '\\') s.Append('\\').Append(c);
-                else if (c == '\n') s.Append("\\n");
-                else if (c < ' ') s.Append("\\u").Append(((int)c).ToString("x4"));
-                else s.Append(c);
-            }
-            s.Append('"');
-        }
-
+        // As Unity does, the object is made without running a constructor that takes arguments.
         public static object FromJson(string json, Type type)
         {
-            var obj = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
-            var fields = new Dictionary<string, FieldInfo>();
-            foreach (var f in Fields(type)) fields[f.Name] = f;
-            var r = new Reader { text = json ?? "" };
-            r.Expect('{');
-            if (!r.Skip('}'))
-            {
-                do
+            var obj = type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : RuntimeHelpers.GetUninitializedObject(type);
+            using (var doc = JsonDocument.Parse(json))
+                foreach (var p in doc.RootElement.EnumerateObject())
                 {
-                    string key = r.String();
-                    r.Expect(':');
-                    bool quoted;
-                    string value = r.Value(out quoted);
-                    if (fields.TryGetValue(key, out var f)) f.SetValue(obj, Convert(value, quoted, f.FieldType));
-                } while (r.Skip(','));
-                r.Expect('}');
-            }
-            if (r.Skip('\0')) return obj;
-            throw new ArgumentException("JSON parse error: text after the object.");
-        }
-
-        static object Convert(string value, bool quoted, Type t)
-        {
-            if (t == typeof(string) && (quoted || value == "null")) return quoted ? value : null;
-            if (t == typeof(bool) && !quoted && (value == "true" || value == "false")) return value == "true";
-            try
-            {
-                if (!quoted && t == typeof(int)) return int.Parse(value, CultureInfo.InvariantCulture);
-                if (!quoted && t == typeof(float)) return float.Parse(value, CultureInfo.InvariantCulture);
-                if (!quoted && t == typeof(double)) return double.Parse(value, CultureInfo.InvariantCulture);
-            }
-            catch (Exception e) when (e is FormatException || e is OverflowException) { }
-            throw new ArgumentException("JSON parse error: wrong value for a " + t.Name + " field.");
-        }
-
-        class Reader
-        {
-            public string text;
-            int pos;
-
-            void White() { while (pos < text.Length && char.IsWhiteSpace(text[pos])) pos++; }
-
-            // True and consumed when the next character is c; '\0' means the end of the text.
-            public bool Skip(char c)
-            {
-                White();
-                if (c == '\0') return pos >= text.Length;
-                if (pos < text.Length && text[pos] == c) { pos++; return true; }
-                return false;
-            }
-
-            public void Expect(char c)
-            {
-                if (!Skip(c)) throw new ArgumentException("JSON parse error: expected '" + c + "' at " + pos + ".");
-            }
-
-            public string String()
-            {
-                Expect('"');
-                var s = new StringBuilder();
-                while (true)
-                {
-                    if (pos >= text.Length) throw new ArgumentException("JSON parse error: unterminated string.");
-                    char c = text[pos++];
-                    if (c == '"') return s.ToString();
-                    if (c != '\\') { s.Append(c); continue; }
-                    if (pos >= text.Length) throw new ArgumentException("JSON parse error: unterminated string.");
-                    char e = text[pos++];
-                    switch (e)
-                    {
-                        case 'n': s.Append('\n'); break;
-                        case 't': s.Append('\t'); break;
-                        case 'r': s.Append('\r'); break;
-                        case 'b': s.Append('\b'); break;
-                        case 'f': s.Append('\f'); break;
-                        case 'u':
-                            if (pos + 4 > text.Length) throw new ArgumentException("JSON parse error: bad escape.");
-                            s.Append((char)int.Parse(text.Substring(pos, 4), NumberStyles.HexNumber)); pos += 4; break;
-                        default: s.Append(e); break;
-                    }
+                    var f = type.GetField(p.Name);
+                    if (f != null) f.SetValue(obj, p.Value.Deserialize(f.FieldType, options));
                 }
-            }
-
-            // A quoted string's text, or the bare word: true, false, null, a number, Infinity, -Infinity, NaN.
-            public string Value(out bool quoted)
-            {
-                White();
-                quoted = pos < text.Length && text[pos] == '"';
-                if (quoted) return String();
-                int start = pos;
-                while (pos < text.Length && (char.IsLetterOrDigit(text[pos]) || text[pos] == '-' || text[pos] == '+' || text[pos] == '.')) pos++;
-                if (pos == start) throw new ArgumentException("JSON parse error: expected a value at " + start + ".");
-                return text.Substring(start, pos - start);
-            }
+            return obj;
         }
     }
 }
