@@ -203,7 +203,7 @@ public class StickmanArcherCharacter : MonoBehaviour {
 		if (!archer.alive)
 			return false;
 		// Values above 100 mark an active super arrow, so a second pickup does nothing until the
-		// bow's me drops again.
+		// bow speed drops again.
 		if (archer.bow.me > 100)
 			return false;
 		archer.bow.me = 200;

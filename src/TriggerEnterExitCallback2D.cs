@@ -3,7 +3,7 @@ using UnityEngine;
 public class TriggerEnterExitCallback2D : ColliderCallbackInterface {
 	public string[] acceptTags;
 	public string[] ignoreTags;
-	public bool affectToParent; // reports name the object this sits on (the item itself), with it or without
+	public bool affectToParent; // the reports already name the object this sits on, as HealthItemController wants
 	public BowController.TriggerEvent2D onTriggerEnter = new BowController.TriggerEvent2D();
 
 	void OnTriggerEnter2D(Collider2D other) {

@@ -63,15 +63,12 @@ namespace UnityEngine.Events
             return null;
         }
 
-        public void RemoveAllListeners() { m_Runtime.Clear(); }
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { m_Runtime.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Runtime.Remove(call); }
         public void Invoke() { InvokeAll(new object[0]); }
     }
 
@@ -79,7 +76,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { m_Runtime.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_Runtime.Remove(call); }
         public void Invoke(T0 arg0) { InvokeAll(new object[] { arg0 }); }
     }
 
@@ -87,7 +83,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { m_Runtime.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { m_Runtime.Remove(call); }
         public void Invoke(T0 arg0, T1 arg1) { InvokeAll(new object[] { arg0, arg1 }); }
     }
 
@@ -95,7 +90,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2> call) { m_Runtime.Add(call); }
-        public void RemoveListener(UnityAction<T0, T1, T2> call) { m_Runtime.Remove(call); }
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) { InvokeAll(new object[] { arg0, arg1, arg2 }); }
     }
 }

@@ -71,7 +71,7 @@ namespace UnityEngine
         public static void LogException(Exception e) { Host.errors.Add(e); Host.Print("exception: " + e); }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13 }
+    public enum KeyCode { None = 0, Escape = 27 }
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
@@ -112,6 +112,5 @@ namespace UnityEngine
     public struct LayerMask
     {
         public static int NameToLayer(string layerName) { return Settings.Layer(layerName); }
-        public static string LayerToName(int layer) { return Settings.LayerName(layer); }
     }
 }
