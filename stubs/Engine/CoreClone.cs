@@ -13,7 +13,7 @@ namespace UnityEngine
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Assembly engine = typeof(Object).Assembly;
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Instantiate(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
             var src = original is Component oc ? oc.gameObject : original as GameObject;
             if (src == null) return original;
@@ -31,10 +31,8 @@ namespace UnityEngine
             }
             else
             {
-                Vector3 wp = src.m_Transform.position; Quaternion wr = src.m_Transform.rotation;
                 copy.m_Transform.m_Parent = parent;
                 parent.m_Children.Add(copy.m_Transform);
-                if (worldStays) { copy.m_Transform.position = wp; copy.m_Transform.rotation = wr; }
             }
             if (pos.HasValue) copy.m_Transform.position = pos.Value;
             if (rot.HasValue) copy.m_Transform.rotation = rot.Value;

@@ -114,7 +114,6 @@ namespace UnityEngine
             if (t.IsInstanceOfType(v)) return v;
             if (v is GameObject g) return t == typeof(Transform) || t == typeof(RectTransform) ? (object)g.transform : g.GetComponent(t);
             if (v is Component c && t == typeof(GameObject)) return c.gameObject;
-            if (t.IsEnum) return Enum.ToObject(t, System.Convert.ToInt32(v));
             return System.Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture);
         }
         internal static object Call(object target, MethodInfo m, object[] args)

@@ -134,7 +134,6 @@ namespace UnityEngine
         public Rect rect { get { return new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y); } }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { SetSize(value); } }
-        public Vector2 anchoredPosition { get { return m_LocalPosition; } set { m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z); } }
         public Vector2 offsetMin
         {
             get { return (Vector2)m_LocalPosition - new Vector2(m_SizeDelta.x * m_Pivot.x, m_SizeDelta.y * m_Pivot.y); }
@@ -148,7 +147,8 @@ namespace UnityEngine
         void SetOffsets(Vector2 min, Vector2 max)
         {
             var size = max - min;
-            anchoredPosition = min + new Vector2(size.x * m_Pivot.x, size.y * m_Pivot.y);
+            var at = min + new Vector2(size.x * m_Pivot.x, size.y * m_Pivot.y);
+            m_LocalPosition = new Vector3(at.x, at.y, m_LocalPosition.z);
             SetSize(size);
         }
 
