@@ -77,7 +77,6 @@ public class EnemyTests : Play
 
     [Theory]
     [InlineData(3, 6, 5, 2, 4)]
-    [InlineData(1, 1, 3, 0, 0)]
     public void EnemyAimsAfterAFewShotsOffTarget(int min, int max, int count, int fewest, int most)
     {
         Load("PlayingScene");

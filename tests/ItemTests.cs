@@ -6,7 +6,7 @@ using Xunit;
 public class ItemTests : Play
 {
     static StickmanArcherCharacter P() { return Get<StickmanArcherCharacter>("Canvas/Player(Clone)/Character"); }
-    static StickmanArcherCharacter Enemy() { return Object.FindObjectsOfType<StickmanArcherCharacter>().First(c => c.CompareTag("Enemy")); }
+    static StickmanArcherCharacter Enemy() { return Object.FindObjectsOfType<StickmanArcherCharacter>().First(c => c.tag == "Enemy"); }
 
     // Puts the scene's item asset i (shield, health, freeze, superarrow, bomb, HealthPickup) under ItemSpawn.
     static Transform Drop(int i, float x, float y)
@@ -30,6 +30,15 @@ public class ItemTests : Play
         Assert.Equal(700, item.position.y, 0);
         Host.Run(2);
         Assert.True(item.position.y < 690);
+        // the next one comes 5 to 10 s after the first
+        var seen = new System.Collections.Generic.HashSet<Transform>();
+        while (Time.time < 15.2f)
+        {
+            Host.Frame();
+            foreach (Transform c in Obj("Canvas/ItemSpawn").transform) seen.Add(c);
+            if (Time.time < 10.1f) Assert.Single(seen);
+        }
+        Assert.Equal(2, seen.Count);
     }
 
     [Theory]

@@ -62,7 +62,7 @@ public class MenuTests : Play
         GamePref.updateScore(best);
         Load("PlayingScene");
         Host.Frame();
-        Object.FindObjectsOfType<StickmanArcherCharacter>().First(c => c.CompareTag("Enemy")).die();
+        Object.FindObjectsOfType<StickmanArcherCharacter>().First(c => c.tag == "Enemy").die();
         Die();
         Host.Tap(SaveMe + "/Panel/Close");
         Host.Run(1.5f);

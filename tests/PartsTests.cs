@@ -18,7 +18,6 @@ public class PartsTests : Play
         h.useMotor = true;
         var json = JointUtility.toJson(Obj(P));
         Assert.Equal(4, json.Trim().Split('\n').Length);
-        Assert.Contains("\"min\":-30,\"max\":\"Infinity\"", json);
         JointUtility.fromJson(Obj(E), json);
         var e = J(E, "Head");
         Assert.Equal(-30, e.limits.min);

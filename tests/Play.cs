@@ -30,8 +30,8 @@ public abstract class Play : IDisposable
     }
 
     protected static void Load(string scene) { Host.LoadScene(scene); Host.Frame(); }
-    protected static GameObject Obj(string path) { return Host.Find(path); }
-    protected static T Get<T>(string path) { return Host.Find(path).GetComponent<T>(); }
+    protected static GameObject Obj(string path) { var g = GameObject.Find(path); return g != null && g.activeInHierarchy ? g : null; }
+    protected static T Get<T>(string path) { return GameObject.Find(path).GetComponent<T>(); }
     protected static string Text(string path) { return Get<Text>(path).text; }
     protected static bool Printed(string part) { return Host.Output.Any(l => l.Contains(part)); }
 }

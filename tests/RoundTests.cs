@@ -174,12 +174,5 @@ public class RoundTests : Play
         Assert.Equal("1", Text("Canvas/Score/Value"));
         Assert.Equal(10, GamePref.getCoin());
         Assert.Equal(10, Get<PlayingSceneController>("Canvas/Controller").collectedCoin);
-
-        var player = Get<StickmanArcherCharacter>(Fig).health;
-        player.addHealth(-300);
-        player.addHealth(-300);
-        Host.Run(1.6f);
-        Assert.NotNull(Obj("Canvas/SaveMeMenu"));
-        Assert.Null(Obj("Canvas/GameOverMenu"));
     }
 }

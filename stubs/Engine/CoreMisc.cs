@@ -66,7 +66,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Host.Print(message == null ? "Null" : message.ToString()); }
-        public static void LogWarning(object message) { Host.Print("warning: " + message); }
         public static void LogError(object message) { Host.Print("error: " + message); }
         public static void LogException(Exception e) { Host.errors.Add(e); Host.Print("exception: " + e); }
     }

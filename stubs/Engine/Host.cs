@@ -39,8 +39,6 @@ namespace UnityEngine
             for (int i = (int)Math.Round(seconds * Rate); i > 0 && !QuitRequested; i--) Engine.Frame();
         }
 
-        public static GameObject Find(string path) { return GameObject.Find(path); }
-
         public static bool Tap(string path)
         {
             var go = Target(path);

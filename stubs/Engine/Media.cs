@@ -168,19 +168,17 @@ namespace UnityEngine
         MinMaxCurve startLifetime = 5;
         MinMaxCurve rateOverTime = 10;
         bool collisionEnabled;
-        public bool playOnAwake = true;
         [NonSerialized] bool playing;
 
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
         public CollisionModule collision { get { return new CollisionModule(this); } }
-        public bool isPlaying { get { return playing; } }
 
         public void Play() { if (gameObject.IsLive && gameObject.activeInHierarchy) playing = true; }
         public void Stop() { playing = false; }
 
-        // As Unity: a play-on-awake system starts each time its object becomes active, and stops when it goes inactive.
-        void OnEnable() { if (playOnAwake) Play(); }
+        // As Unity's play-on-awake default: a system starts each time its object becomes active, and stops when it goes inactive.
+        void OnEnable() { Play(); }
         void OnDisable() { playing = false; }
 
         internal override string Describe() { return playing ? "particles: playing" : null; }

@@ -9,10 +9,9 @@ namespace UnityEngine
 
     public enum ForceMode2D { Force = 0, Impulse = 1 }
 
-    [Flags]
     public enum RigidbodyConstraints2D
     {
-        None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7
+        None = 0, FreezeAll = 7
     }
 
     public enum CapsuleDirection2D { Vertical = 0, Horizontal = 1 }
@@ -24,7 +23,6 @@ namespace UnityEngine
         public RigidbodyConstraints2D constraints = RigidbodyConstraints2D.None;
         public float mass = 1;
         public float gravityScale = 1;
-        public float drag = 0;
         public float angularDrag = 0.05f;
         [NonSerialized] public Vector2 velocity;
         [NonSerialized] public float angularVelocity; // degrees per second
@@ -168,7 +166,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
         public Vector2 relativeVelocity { get; internal set; }
         public ContactPoint2D[] contacts { get; internal set; }
@@ -179,10 +176,7 @@ namespace UnityEngine
     {
         public Collider2D collider;
         public Vector2 point;
-        public Vector2 normal;
         public float distance;
-
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics2D
@@ -255,7 +249,6 @@ namespace UnityEngine
             {
                 // Clip the ray against each edge of the convex outline (Cyrus-Beck).
                 float enter = 0, leave = distance;
-                Vector2 normal = -d;
                 bool miss = false;
                 for (int i = 0; i < s.pts.Length && !miss; i++)
                 {
@@ -263,11 +256,11 @@ namespace UnityEngine
                     Vector2 n = new Vector2(e.y, -e.x).normalized;
                     float num = Vector2.Dot(n, p - origin), den = Vector2.Dot(n, d);
                     if (den == 0) miss = num < 0;
-                    else if (den < 0) { if (num / den > enter) { enter = num / den; normal = n; } }
+                    else if (den < 0) enter = Math.Max(enter, num / den);
                     else leave = Math.Min(leave, num / den);
                     if (enter > leave) miss = true;
                 }
-                if (!miss) hits.Add(new RaycastHit2D { collider = s.col, point = origin + d * enter, normal = normal, distance = enter });
+                if (!miss) hits.Add(new RaycastHit2D { collider = s.col, point = origin + d * enter, distance = enter });
             }
             hits.Sort((x, y) => x.distance.CompareTo(y.distance));
             return hits.ToArray();
@@ -275,7 +268,7 @@ namespace UnityEngine
 
         // One physics step of `step` seconds: bodies move (in substeps so fast ones cannot pass
         // through thin targets), then pairs that begin to touch send their messages.
-        public static bool Simulate(float step)
+        internal static void Simulate(float step)
         {
             ignored.RemoveWhere(p => p.a == null || p.b == null);
             var colliders = new List<Collider2D>(Engine.Live<Collider2D>());
@@ -288,11 +281,7 @@ namespace UnityEngine
                 {
                     b.velocity += (gravity * b.gravityScale + b.force / b.mass) * step;
                     b.angularVelocity += (b.torque * step + b.angularImpulse) / Inertia(b, shapes) * (float)(180 / Math.PI);
-                    b.velocity *= 1f / (1f + step * b.drag);
                     b.angularVelocity *= 1f / (1f + step * b.angularDrag);
-                    if ((b.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) b.velocity.x = 0;
-                    if ((b.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) b.velocity.y = 0;
-                    if ((b.constraints & RigidbodyConstraints2D.FreezeRotation) != 0) b.angularVelocity = 0;
                     moving.Add(b);
                     far = Math.Max(far, b.velocity.magnitude * step);
                 }
@@ -341,7 +330,6 @@ namespace UnityEngine
                     Send(c.b.col, c.a.col, "OnCollisionEnter2D", Collision(c.b, c.a, c.point, -c.normal));
                 }
             }
-            return true;
         }
 
         static void FindContacts(List<Shape> shapes, HashSet<Pair> now, List<Contact> begun)
@@ -368,7 +356,6 @@ namespace UnityEngine
             return new Collision2D
             {
                 collider = other.col,
-                otherCollider = own.col,
                 rigidbody = other.body,
                 relativeVelocity = Velocity(own.body) - Velocity(other.body),
                 contacts = new ContactPoint2D[] { new ContactPoint2D { point = point, normal = normal, collider = other.col } },

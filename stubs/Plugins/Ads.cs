@@ -38,6 +38,6 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request) { Debug.Log("ads: interstitial requested"); }
 		public bool IsLoaded() { Debug.Log("ads: interstitial not loaded"); return false; }
-		public void Show() { Debug.Log("ads: interstitial not loaded"); }
+		public void Show() { Debug.Log("ads: interstitial shown"); }
 	}
 }

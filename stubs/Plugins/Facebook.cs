@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): Init marks it initialised and calls back; ActivateApp is counted.
+// Stand-in for the Facebook SDK (Facebook.Unity): Init marks it initialised and calls back; ActivateApp is logged.
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -9,7 +9,6 @@ namespace Facebook.Unity
 	public static class FB
 	{
 		public static bool IsInitialized { get; private set; }
-		public static int activations;
 
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
 		{
@@ -20,7 +19,6 @@ namespace Facebook.Unity
 
 		public static void ActivateApp()
 		{
-			activations++;
 			Debug.Log("facebook: app activated");
 		}
 	}

@@ -14,7 +14,6 @@ public class iTween : MonoBehaviour
 	LoopType loopType;
 	string onComplete, onUpdate;
 	Vector3 toPosition;
-	Transform toTransform;
 	Transform[] path;
 	float scaleX = float.NaN, scaleY = float.NaN, scaleZ = float.NaN;
 	Vector3 amount;
@@ -37,8 +36,7 @@ public class iTween : MonoBehaviour
 	public static void MoveTo(GameObject target, Hashtable args)
 	{
 		var t = Add(target, "move", args);
-		if (args["position"] is Transform) t.toTransform = (Transform)args["position"];
-		else if (args["position"] != null) t.toPosition = (Vector3)args["position"];
+		if (args["position"] != null) t.toPosition = (Vector3)args["position"];
 		t.path = args["path"] as Transform[];
 		if (args["islocal"] != null) t.isLocal = (bool)args["islocal"];
 		if (args["speed"] != null) t.speed = Convert.ToSingle(args["speed"]);
@@ -129,7 +127,7 @@ public class iTween : MonoBehaviour
 					points[i + 1] = isLocal ? path[i].localPosition : path[i].position;
 			} else {
 				points = new Vector3[2];
-				points[1] = toTransform == null ? toPosition : isLocal ? toTransform.localPosition : toTransform.position;
+				points[1] = toPosition;
 			}
 			points[0] = current;
 			duration = speed > 0 ? Length(points) / speed : time;
