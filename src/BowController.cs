@@ -51,7 +51,7 @@ public class BowController : MonoBehaviour {
 			{
 				arrow.GetComponent<Image>().sprite = spriteSuper;
 
-				ParticleSystem e = arrow.GetComponentInChildren<ParticleSystem>();
+				ParticleSystem e = arrow.GetComponentInChildren<ParticleSystem>(true);
 				if(e == null)
 				{
 					e = Instantiate(fireEffect.transform, arrow).GetComponent<ParticleSystem>();
@@ -60,7 +60,7 @@ public class BowController : MonoBehaviour {
 			}else{
 				arrow.GetComponent<Image>().sprite = spriteNormal;
 
-				ParticleSystem e = arrow.GetComponentInChildren<ParticleSystem>();
+				ParticleSystem e = arrow.GetComponentInChildren<ParticleSystem>(true);
 				if(e != null)
 				{
 					e.gameObject.SetActive(false);

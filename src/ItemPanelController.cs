@@ -12,6 +12,7 @@ public class ItemPanelController : MonoBehaviour {
     void Start()
     {
         m_SceneController = FindObjectOfType<PlayingSceneController>();
+        updateUI();
     }
 
     public void touchedShield()

@@ -62,6 +62,17 @@ public class ItemTests : Play
     }
 
     [Fact]
+    public void ASuperShotFlashesAndTheReloadedArrowIsPlain()
+    {
+        Load("PlayingScene");
+        P().superArrow();
+        Host.Drag("Canvas/Player(Clone)/DragConsole", 400, 400, 250, 350);
+        Assert.NotNull(Obj("Arrow(Clone)/fire arrow"));
+        Host.Run(1);
+        Assert.DoesNotContain("particles: playing", Host.Show("Canvas/Player(Clone)/Character/Stickman/Bow"));
+    }
+
+    [Fact]
     public void WithForceUseItemOffTheItemGoesToThePanel()
     {
         Load("PlayingScene");
@@ -84,6 +95,7 @@ public class ItemTests : Play
         if (shield) P().addShield(true, 5);
         Drop(4, 350, 335);
         Shoot();
+        Assert.Contains(shield ? "audio: freeExplode" : "audio: damageExplode", Host.Show("Canvas/ItemSpawn"));
         Assert.Equal(shield, P().archer.alive);
         Assert.True(Enemy().archer.alive);
     }
@@ -139,11 +151,18 @@ public class ItemTests : Play
     }
 
     [Fact]
-    public void PanelOpenStateIsKeptAcrossRuns()
+    public void PanelShowsTheStockAtStartAndKeepsItsOpenStateAcrossRuns()
     {
+        GamePref.addShield(2);
         Load("PlayingScene");
+        Assert.Equal("2", Text("Canvas/ItemPanel/shield/number/text"));
+        Assert.Equal(new[] { 1, 0.3f }, new[] { "shield", "health" }.Select(n => Get<Image>("Canvas/ItemPanel/" + n + "/icon").color.a));
+        Host.Tap("Canvas/ItemPanelButton");
+        Assert.Null(Obj("Canvas/ItemPanel/shield"));
+        Host.Tap("Canvas/ItemPanelButton");
         Assert.NotNull(Obj("Canvas/ItemPanel/shield"));
         Host.Tap("Canvas/ItemPanelButton");
+        Assert.Null(Obj("Canvas/ItemPanel/shield"));
         Assert.Equal(0, PlayerPrefs.GetInt("panel"));
         Load("PlayingScene");
         Assert.Null(Obj("Canvas/ItemPanel/shield"));

@@ -12,14 +12,15 @@ public class MenuTests : Play
     [Fact]
     public void FirstDeathOffersSaveMeCoinsRevivePlayerWithShieldSecondDeathEndsTheGame()
     {
-        GamePref.addCoin(600);
+        GamePref.addCoin(1200);
         Load("PlayingScene");
         Die();
         Assert.NotNull(Obj(SaveMe));
         Assert.Equal("00:09", Text(SaveMe + "/Panel/Time/Value"));
         Host.Tap(SaveMe + "/Panel/Coin");
+        Host.Tap(SaveMe + "/Panel/Coin");
         Host.Frame();
-        Assert.Equal(100, GamePref.getCoin());
+        Assert.Equal(700, GamePref.getCoin());
         Assert.True(P().archer.alive);
         Assert.NotNull(P().GetComponentInChildren<ShieldController>());
         Host.Run(4.8f);
@@ -97,9 +98,7 @@ public class MenuTests : Play
     [InlineData("Share", "share: screenshot", "analytics: event: share/one player/share score/1")]
     public void GameOverButtons(string button, string first, string then)
     {
-        Load("StartScene");
-        Host.Tap("Canvas/SinglePlayer/Play");
-        Host.Frame();
+        Load("PlayingScene");
         Die();
         Host.Tap(SaveMe + "/Panel/Close");
         Host.Output.Clear();

@@ -52,6 +52,7 @@ public class TwoPlayerTests : Play
         Assert.NotNull(b.Find("Character").GetComponentInChildren<ShieldController>());
         InArea(b);
 
+        Assert.Null(Obj("Canvas2/Content/GameOverMenu"));
         EndClock();
         Assert.Equal("LEFT PLAYER WIN", Text(M + "Title"));
         Assert.Equal("1", Text(M + "Param/LeftPlayer/value"));
@@ -80,7 +81,7 @@ public class TwoPlayerTests : Play
         Host.Output.Clear();
         Host.Tap(M + "Replay");
         Host.Frame();
-        Assert.True(Printed("scene: TwoPlayer"));
+        Assert.True(Printed("ads: interstitial not loaded") && Printed("scene: TwoPlayer"));
     }
 
     [Fact]

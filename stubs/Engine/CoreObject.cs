@@ -139,6 +139,12 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             var parts = name.TrimStart('/').Split('/');
+            // As Unity: a full path from an active root finds its object even while that object is inactive.
+            foreach (var r in Engine.roots.ToArray())
+            {
+                var t = parts.Length > 1 && r.IsLive && r.m_Active && r.m_Name == parts[0] ? r.m_Transform.Find(string.Join("/", parts.Skip(1))) : null;
+                if (t != null) return t.gameObject;
+            }
             foreach (var g in Engine.LiveObjects())
             {
                 if (!g.activeInHierarchy || g.m_Name != parts[parts.Length - 1]) continue;

@@ -77,8 +77,11 @@ namespace UnityEngine
         static GameObject Target(string path)
         {
             var go = GameObject.Find(path);
-            if (go == null) Print("no active object " + path);
-            return go;
+            if (go == null || !go.activeInHierarchy) { Print("no active object " + path); return null; }
+            // As Unity's event system: a pointer reaches an object only through an active graphic that is a raycast target.
+            if (go.GetComponentsInChildren<UI.Graphic>().Any(g => g.enabled && g.raycastTarget)) return go;
+            Print("nothing at " + path + " takes the pointer");
+            return null;
         }
 
         static void Pointer(Vector3 at, bool down, bool up, Action events)

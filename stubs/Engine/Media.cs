@@ -1,6 +1,7 @@
 // Stand-in for Unity's animation, audio, sprite, particle and trail components (headless: state only, nothing drawn or heard).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -99,9 +100,23 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         [NonSerialized] Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        // The animation events of the clips that a bool's value starts, as the scene names them: "bool=value:method".
+        public string[] events = new string[0];
 
-        public void SetBool(string name, bool value) { bools[name] = value; }
+        public void SetBool(string name, bool value)
+        {
+            bools[name] = value;
+            var key = name + "=" + (value ? "true" : "false") + ":";
+            foreach (var e in events)
+                if (e.StartsWith(key)) gameObject.SendMessage(e.Substring(key.Length));
+        }
         public bool GetBool(string name) { return bools.TryGetValue(name, out var v) && v; }
+
+        internal override string Describe()
+        {
+            var on = bools.Where(b => b.Value).Select(b => b.Key).ToArray();
+            return on.Length == 0 ? null : "animator: " + string.Join(",", on);
+        }
     }
 
     public class AudioSource : Behaviour
