@@ -75,15 +75,15 @@ public class EnemyTests : Play
         }
     }
 
-    [Theory]
-    [InlineData(3, 6, 5, 2, 4)]
-    public void EnemyAimsAfterAFewShotsOffTarget(int min, int max, int count, int fewest, int most)
+    [Fact]
+    public void EnemyAimsAfterAFewShotsOffTarget()
     {
+        const int count = 5, fewest = 2, most = 4;
         Load("PlayingScene");
         var health = Get<StickmanArcherCharacter>(Fig).health;
         health.maximumHealth = health.currentHealth = 1e5f;
-        AutomaticStickmanController.perfectShotCountMin = min;
-        AutomaticStickmanController.perfectShotCountMax = max;
+        AutomaticStickmanController.perfectShotCountMin = 3;
+        AutomaticStickmanController.perfectShotCountMax = 6;
         AutomaticStickmanController.shootDelay = 3;
         while ((shots.Count < count || shots.Values.Take(count).Any(s => float.IsNaN(s.y))) && Time.time < 30)
             Watch(Time.time + 1);

@@ -61,9 +61,9 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
         internal static bool inFrame, inEndOfFrame;
         internal static string pendingScene;
-        internal static Action<string> sceneLoader;
 
         internal static string DataPath { get { return AppContext.BaseDirectory; } }
+        internal static int Rate { get { return Application.targetFrameRate > 0 ? Application.targetFrameRate : 60; } }
 
         internal static IEnumerable<GameObject> LiveObjects()
         {
@@ -210,8 +210,7 @@ namespace UnityEngine
         // ---- frames ----
         internal static void Frame(Action inputPhase = null)
         {
-            int rate = Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
-            float dt = 1f / rate;
+            float dt = 1f / Rate;
             Time.frameCount++;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
@@ -255,7 +254,7 @@ namespace UnityEngine
                     if (d.Value <= Time.time) { pendingDestroy.Remove(d); DestroyNow(d.Key); }
             }
             finally { inFrame = false; inEndOfFrame = false; }
-            if (pendingScene != null) { var s = pendingScene; pendingScene = null; sceneLoader(s); }
+            if (pendingScene != null) { var s = pendingScene; pendingScene = null; SceneManagement.SceneManager.LoadNow(s); }
         }
 
         internal static void ClearScene(bool all)

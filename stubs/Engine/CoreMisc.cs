@@ -93,15 +93,14 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        static Camera fallback;
+        // No scene holds a camera: the host's own stands in.
+        static Camera host;
         public static Camera main
         {
             get
             {
-                var c = Object.FindObjectOfType<Camera>();
-                if (c != null) return c;
-                if (fallback == null) fallback = new GameObject("Main Camera", false, true).AddComponent<Camera>();
-                return fallback;
+                if (host == null) host = new GameObject("Main Camera", false, true).AddComponent<Camera>();
+                return host;
             }
         }
         // One screen pixel is one world unit.

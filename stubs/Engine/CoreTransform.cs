@@ -158,7 +158,7 @@ namespace UnityEngine
         {
             if (size == m_SizeDelta) return;
             m_SizeDelta = size;
-            if (gameObject != null && gameObject.IsLive) gameObject.SendMessage("OnRectTransformDimensionsChange", null, SendMessageOptions.DontRequireReceiver);
+            if (gameObject != null && gameObject.IsLive) gameObject.SendMessage("OnRectTransformDimensionsChange");
         }
 
         internal override void CopyFrom(Transform t)

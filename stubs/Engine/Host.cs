@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public static IReadOnlyList<Exception> Errors { get { return errors; } }
         public static bool QuitRequested { get { return Application.quitRequested; } }
-        static int Rate { get { return Application.targetFrameRate > 0 ? Application.targetFrameRate : 60; } }
 
         internal static void Print(string line)
         {
@@ -36,7 +35,7 @@ namespace UnityEngine
         public static void Frame() { Engine.Frame(); }
         public static void Run(float seconds)
         {
-            for (int i = (int)Math.Round(seconds * Rate); i > 0 && !QuitRequested; i--) Engine.Frame();
+            for (int i = (int)Math.Round(seconds * Engine.Rate); i > 0 && !QuitRequested; i--) Engine.Frame();
         }
 
         public static bool Tap(string path)

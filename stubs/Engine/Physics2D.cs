@@ -102,16 +102,8 @@ namespace UnityEngine
 
         internal override Vector2[] Outline()
         {
-            Vector2 c = transform.TransformPoint(offset);
             Vector3 s = transform.lossyScale;
-            float r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
-            var pts = new Vector2[12];
-            for (int i = 0; i < pts.Length; i++)
-            {
-                double a = i * Math.PI * 2 / pts.Length;
-                pts[i] = c + new Vector2((float)Math.Cos(a) * r, (float)Math.Sin(a) * r);
-            }
-            return pts;
+            return Physics2D.Circle(transform.TransformPoint(offset), radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)));
         }
 
         internal override float InertiaPerMass(Vector2[] pts)
@@ -228,12 +220,7 @@ namespace UnityEngine
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
         {
-            var circle = new Vector2[12];
-            for (int i = 0; i < circle.Length; i++)
-            {
-                double a = i * Math.PI * 2 / circle.Length;
-                circle[i] = point + new Vector2((float)Math.Cos(a) * radius, (float)Math.Sin(a) * radius);
-            }
+            var circle = Circle(point, radius);
             var found = new List<Collider2D>();
             Vector2 normal;
             foreach (Shape s in Shapes(new List<Collider2D>(Engine.Live<Collider2D>())))
@@ -372,11 +359,11 @@ namespace UnityEngine
         static void Send(Collider2D own, Collider2D other, string message, object arg)
         {
             if (!Alive(own, other)) return;
-            own.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            own.gameObject.SendMessage(message, arg);
             if (!Alive(own, other)) return;
             Rigidbody2D body = own.attachedRigidbody;
             if (body != null && body.gameObject != own.gameObject)
-                body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+                body.gameObject.SendMessage(message, arg);
         }
 
         static bool Alive(Collider2D a, Collider2D b)
@@ -491,18 +478,31 @@ namespace UnityEngine
             return sum / pts.Length;
         }
 
-        static float Area(Vector2[] pts)
+        // Twice the signed area: positive for a counter-clockwise outline.
+        static float TwiceArea(Vector2[] pts)
         {
             float twice = 0;
             for (int i = 0; i < pts.Length; i++) twice += Cross(pts[i], pts[(i + 1) % pts.Length]);
-            return Math.Abs(twice) / 2;
+            return twice;
         }
+
+        static float Area(Vector2[] pts) { return Math.Abs(TwiceArea(pts)) / 2; }
 
         internal static Vector2[] CounterClockwise(Vector2[] pts)
         {
-            float twice = 0;
-            for (int i = 0; i < pts.Length; i++) twice += Cross(pts[i], pts[(i + 1) % pts.Length]);
-            if (twice < 0) Array.Reverse(pts);
+            if (TwiceArea(pts) < 0) Array.Reverse(pts);
+            return pts;
+        }
+
+        // A circle as a 12-sided outline.
+        internal static Vector2[] Circle(Vector2 centre, float radius)
+        {
+            var pts = new Vector2[12];
+            for (int i = 0; i < pts.Length; i++)
+            {
+                double a = i * Math.PI * 2 / pts.Length;
+                pts[i] = centre + new Vector2((float)Math.Cos(a) * radius, (float)Math.Sin(a) * radius);
+            }
             return pts;
         }
     }

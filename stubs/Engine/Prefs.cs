@@ -27,7 +27,7 @@ namespace UnityEngine
 
         static string FilePath { get { return Path.Combine(loadedFrom, "prefs.txt"); } }
 
-        internal static void Reload()
+        static void Reload()
         {
             loadedFrom = Application.persistentDataPath;
             values = new Dictionary<string, int>();

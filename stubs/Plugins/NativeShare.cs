@@ -1,15 +1,10 @@
-// Stand-in for the native share plugin (NativeShare): keeps and prints what it is asked to share.
-using System;
-using System.Collections.Generic;
+// Stand-in for the native share plugin (NativeShare): prints what it is asked to share.
 using UnityEngine;
 
 public class NativeShare : MonoBehaviour
 {
-	[NonSerialized] public List<string> shared = new List<string>();
-
 	public void ShareScreenshotWithText(string text)
 	{
-		shared.Add(text);
 		Debug.Log("share: screenshot with \"" + text + "\"");
 	}
 }

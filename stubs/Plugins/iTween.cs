@@ -112,7 +112,7 @@ public class iTween : MonoBehaviour
 
 		if (p >= 1 && loopType == LoopType.none) {
 			finished = true;
-			if (onComplete != null) gameObject.SendMessage(onComplete, null, SendMessageOptions.DontRequireReceiver);
+			if (onComplete != null) gameObject.SendMessage(onComplete);
 			Destroy(this);
 		}
 	}
@@ -148,7 +148,7 @@ public class iTween : MonoBehaviour
 		if (kind == "move") {
 			Vector3 v = PointAt(p);
 			if (isLocal) transform.localPosition = v; else transform.position = v;
-			if (onUpdate != null) gameObject.SendMessage(onUpdate, null, SendMessageOptions.DontRequireReceiver);
+			if (onUpdate != null) gameObject.SendMessage(onUpdate);
 		} else if (kind == "scale") {
 			transform.localScale = Vector3.Lerp(startValue, endValue, p);
 		} else if (kind == "shake") {
@@ -158,7 +158,7 @@ public class iTween : MonoBehaviour
 				UnityEngine.Random.Range(-amount.z, amount.z));
 		} else {
 			float value = from + (to - from) * p;
-			if (onUpdate != null) gameObject.SendMessage(onUpdate, value, SendMessageOptions.DontRequireReceiver);
+			if (onUpdate != null) gameObject.SendMessage(onUpdate, value);
 		}
 	}
 
