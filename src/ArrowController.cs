@@ -14,7 +14,8 @@ using UnityEngine.EventSystems;
 public class ArrowController : MonoBehaviour
 {
     /// <summary>
-    /// Shared by every arrow; each adds its colliders in Awake and removes them in OnDestroy.
+    /// Shared by every arrow; each adds its colliders in Awake and removes them when it sticks
+    /// (Fixed destroys them) or in OnDestroy.
     /// </summary>
     static List<Collider2D> allColliders = new List<Collider2D>();
     private Rigidbody2D rb2d;
@@ -301,6 +302,7 @@ public class ArrowController : MonoBehaviour
             audioSource.PlayOneShot(hitSound);
         foreach (Collider2D col in GetComponents<Collider2D>())
         {
+            allColliders.Remove(col);
             Destroy(col);
         }
         foreach (Joint2D col in GetComponents<Joint2D>())
@@ -312,9 +314,13 @@ public class ArrowController : MonoBehaviour
             Destroy(col);
 
         }
-        // The particle system goes at once, and the flash object after 0.3 s.
-        Destroy(flashTransform.GetComponent<ParticleSystem>());
-        Destroy(flashTransform.gameObject, 0.3f);
+        // The particle system goes at once, and the flash object after 0.3 s; an arrow without
+        // the flash child has neither.
+        if (flashTransform)
+        {
+            Destroy(flashTransform.GetComponent<ParticleSystem>());
+            Destroy(flashTransform.gameObject, 0.3f);
+        }
         Destroy(trail.gameObject, 1);
         
     }

@@ -91,10 +91,10 @@ public class AutomaticSpawnController : MonoBehaviour {
 	}
 
 	bool isOverlap(Vector3 pos, RectTransform rect, RectTransform child) {
-		// pos is a world point, so the rect's corners are added as world vectors rather than
-		// points.
-		Vector2 rectMin = pos + rect.TransformVector (rect.rect.min);
-		Vector2 rectMax = pos + rect.TransformVector (rect.rect.max);
+		// pos is a world point where the rect's centre goes (as spawnStickarcher places it), so the
+		// corners' offsets from the centre are added as world vectors rather than points.
+		Vector2 rectMin = pos + rect.TransformVector (rect.rect.min - rect.rect.center);
+		Vector2 rectMax = pos + rect.TransformVector (rect.rect.max - rect.rect.center);
 		Vector2 childMin = child.TransformPoint (child.rect.min);
 		Vector2 childMax = child.TransformPoint (child.rect.max);
 

@@ -20,8 +20,8 @@ public class CollectedCoinController : MonoBehaviour {
         bool autoDeleted = false
         )
     {
-        // Clears earlier tweens so a reused object doesn't run two moves at once.
-        foreach (iTween e in GetComponents<iTween>()) Destroy(e);
+        // Clears the coin's earlier tweens so a reused coin doesn't run two moves at once.
+        foreach (iTween e in coin.GetComponents<iTween>()) Destroy(e);
         
         // Starts the coin at the source, then moves it linearly to the target over propelTime.
         iTween.MoveFrom(coin.gameObject, from.position, 0);

@@ -35,14 +35,12 @@ public class RandomParticle : MonoBehaviour {
 	}
 	void generateParticle() {
 		ParticleSystem particleSystem = UniGOFunc.Instantiate (m_particleSystems [Random.Range (0, m_particleSystems.Length)].transform, transform).GetComponent<ParticleSystem> ();
-		// One lerp factor for both axes, so bursts always fall on the rect's diagonal from min to
-		// max.
-		Vector2 point = Vector2.Lerp (m_rectTransform.rect.min, m_rectTransform.rect.max, Random.Range (0f, 1f));
+		// One random draw for each axis, so bursts fall anywhere inside the rect.
+		Vector2 point = new Vector2 (Random.Range (m_rectTransform.rect.min.x, m_rectTransform.rect.max.x), Random.Range (m_rectTransform.rect.min.y, m_rectTransform.rect.max.y));
 		particleSystem.transform.position = m_rectTransform.TransformPoint (point);
 		particleSystem.gameObject.SetActive (true);
 		audioSource.PlayOneShot (audioClip);
-		// Destroys only the ParticleSystem component after 2 seconds; the cloned GameObject stays
-		// in the hierarchy.
-		Destroy(particleSystem, 2);
+		// Destroys the cloned GameObject after 2 seconds.
+		Destroy(particleSystem.gameObject, 2);
 	}
 }

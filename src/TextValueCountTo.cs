@@ -36,7 +36,8 @@ public class TextValueCountTo : MonoBehaviour {
             {
                 
                 var newDif = m_NewVal - m_demicalPartAccountator;
-                var timeRemaining = m_TotalTimeForChanging - m_AccountatotTotalTime;
+                // The time that remained before this frame, so the share is at most 1.
+                var timeRemaining = m_TotalTimeForChanging - m_AccountatotTotalTime + Time.deltaTime;
                 // Closes the share of the remaining gap that this frame is of the remaining time,
                 // which lands on the target at the end.
                 m_demicalPartAccountator += newDif * (Time.deltaTime / timeRemaining);

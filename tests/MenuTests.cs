@@ -73,6 +73,9 @@ public class MenuTests : Play
         Assert.Equal(best == 0 ? 1 : 5, GamePref.getScore());
         Assert.Equal(best == 0, Obj(Over + "/Firework/Spark(Clone)") != null);
         Assert.Equal(best == 0, Host.Show(Over).Contains("audio: win"));
+        // each spark goes 2 s after it came, so the bursts of a second apiece don't pile up
+        Host.Run(10);
+        Assert.InRange(Get<RandomParticle>(Over + "/Firework").transform.childCount, 1, 4);
     }
 
     [Fact]

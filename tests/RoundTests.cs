@@ -87,13 +87,25 @@ public class RoundTests : Play
         Near(aim, bow);
     }
 
-    [Fact]
-    public void ArrowFliesUnderGravityTurnsWithItsFlightAndSticksInTheEnemy()
+    // An arrow without its flash child sticks and hurts as well; a limb four times the arrow's mass
+    // takes the hit without a spray of blood.
+    [Theory]
+    [InlineData(true, 1, true)]
+    [InlineData(false, 1, true)]
+    [InlineData(true, 4, false)]
+    public void ArrowFliesUnderGravityTurnsWithItsFlightAndSticksInTheEnemy(bool flash, float limbMass, bool spray)
     {
         Load("PlayingScene");
         var e = EnemyAt(1100, 280);
+        foreach (var limb in e.GetComponentsInChildren<Rigidbody2D>()) limb.mass = limbMass;
+        var bow = Get<StickmanArcherCharacter>(Fig).archer.bow;
+        if (!flash)
+        {
+            bow.arrowPrefab = Object.Instantiate(bow.arrowPrefab, null);
+            Object.Destroy(bow.arrowPrefab.transform.Find("fire arrow").gameObject);
+        }
         Host.Drag(Con, 400, 300, 150, 210);
-        var a = Assert.Single(Arrows());
+        var a = Arrows().Single(x => x.status == ArrowController.ArrowStatus.simulating);
         var body = a.GetComponent<Rigidbody2D>();
         Vector2 v0 = body.velocity, v = v0;
         float rot = 0;
@@ -112,6 +124,7 @@ public class RoundTests : Play
         Assert.Equal(100, e.GetComponentInChildren<HealthController>().currentHealth);
         Near(0.5, e.transform.Find("Health/Top").localScale.x);
         Assert.NotNull(e.GetComponentInChildren<BloodController>());
+        Assert.Equal(spray, Obj("Canvas/Blood(Clone)") != null);
         Assert.Null(e.transform.Find("HeadshotTip(Clone)"));
         var shown = Host.Show(Foe);
         Assert.Contains("audio: behit", shown);

@@ -153,6 +153,7 @@ namespace UnityEngine
         public Vector2 point { get; internal set; }
         public Vector2 normal { get; internal set; }
         public Collider2D collider { get; internal set; }
+        public Collider2D otherCollider { get; internal set; }
     }
 
     public class Collision2D
@@ -345,7 +346,7 @@ namespace UnityEngine
                 collider = other.col,
                 rigidbody = other.body,
                 relativeVelocity = Velocity(own.body) - Velocity(other.body),
-                contacts = new ContactPoint2D[] { new ContactPoint2D { point = point, normal = normal, collider = other.col } },
+                contacts = new ContactPoint2D[] { new ContactPoint2D { point = point, normal = normal, collider = other.col, otherCollider = own.col } },
             };
         }
 
