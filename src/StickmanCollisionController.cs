@@ -19,7 +19,7 @@ public class StickmanCollisionController : MonoBehaviour {
 		ColliderShapness cs = col.gameObject.GetComponent<ColliderShapness> ();
 		float s = (cs == null ? 1 : cs.sharpness);
 		float mass1 = (col.collider.attachedRigidbody == null ? 1 : col.collider.attachedRigidbody.mass);
-		float mass2 = (col.contacts [0].otherCollider.attachedRigidbody == null ? 1 : col.contacts [0].otherCollider.attachedRigidbody.mass);
+		float mass2 = (col.otherCollider.attachedRigidbody == null ? 1 : col.otherCollider.attachedRigidbody.mass);
 		// mass1 is the other body's, mass2 this part's: the factor is below 1 when this part is
 		// heavier than the other and between 1 and 2 when lighter; equal masses give 1.
 		float mass = (mass2 < mass1 ? 2-mass2/mass1 : mass1/mass2);

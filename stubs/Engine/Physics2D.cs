@@ -153,12 +153,12 @@ namespace UnityEngine
         public Vector2 point { get; internal set; }
         public Vector2 normal { get; internal set; }
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
     }
 
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
+        public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
         public Vector2 relativeVelocity { get; internal set; }
         public ContactPoint2D[] contacts { get; internal set; }
@@ -344,9 +344,10 @@ namespace UnityEngine
             return new Collision2D
             {
                 collider = other.col,
+                otherCollider = own.col,
                 rigidbody = other.body,
                 relativeVelocity = Velocity(own.body) - Velocity(other.body),
-                contacts = new ContactPoint2D[] { new ContactPoint2D { point = point, normal = normal, collider = other.col, otherCollider = own.col } },
+                contacts = new ContactPoint2D[] { new ContactPoint2D { point = point, normal = normal, collider = other.col } },
             };
         }
 
