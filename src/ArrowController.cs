@@ -20,7 +20,7 @@ public class ArrowController : MonoBehaviour
     static List<Collider2D> allColliders = new List<Collider2D>();
     private Rigidbody2D rb2d;
     public Sprite arrowHitImage;
-    Sprite arrowImage;
+    Sprite superArrowHitImage;
     Sprite superArrowImage;
     public string[] ignoreTags;
     public string[] collidableTags;
@@ -41,11 +41,11 @@ public class ArrowController : MonoBehaviour
     Transform flashTransform;
     bool _onCollider = false;
     public bool arrowFixedIsTrigger=true;
-    float flyingRotalAdatability = 150;
-    float flyingRotalRangeCal = 800;
+    float flyingRotationAdaptability = 150;
+    float fullPiercingSpeed = 800;
     public  bool alwaysMaxPiercing=false;
     public  float destroyDelay;
-    Coroutine destoryCoroutine;
+    Coroutine destroyCoroutine;
 
     [System.Serializable]
     public class ArrowEvent : UnityEvent<float, ArrowController, Collision2D> { }
@@ -62,7 +62,7 @@ public class ArrowController : MonoBehaviour
     /// Setting a value above 100 swaps to the super sprite and shows the flash child, unless the
     /// arrow already shows its hit sprite. Values of 100 or less leave the sprite unchanged.
     /// </summary>
-    public float md
+    public float damage
     {
         get
         {
@@ -83,7 +83,7 @@ public class ArrowController : MonoBehaviour
                 }
                 else
                 {
-                    this.image.sprite = this.arrowImage;
+                    this.image.sprite = this.superArrowHitImage;
                 }
             }
         }
@@ -97,9 +97,7 @@ public class ArrowController : MonoBehaviour
         audioSource.playOnAwake = false;
         audioSource.volume = 0.4f;
         superArrowImage = Resources.Load("SuperArrow", typeof(Sprite)) as Sprite;
-        // The "SuperArrowhit" sprite is stored in arrowImage; Fixed shows it when the damage is
-        // above 100.
-        this.arrowImage = Resources.Load("SuperArrowhit", typeof(Sprite)) as Sprite;
+        this.superArrowHitImage = Resources.Load("SuperArrowhit", typeof(Sprite)) as Sprite;
         trail = transform.Find("Trail").GetComponent<TrailRenderer>();
         trail.gameObject.SetActive(false);
         image = GetComponent<Image>();
@@ -107,7 +105,6 @@ public class ArrowController : MonoBehaviour
         // Keeps the last 3 transforms; hit() reads the oldest and newest to rebuild the flight
         // path.
         this.transformRecord = new TransformRecord(3, transform);
-        var col = GetComponent<BoxCollider2D>();
         // Idle must run after rb2d is fetched, because it turns simulation off.
         Idle();
         var pRect = GetComponent<RectTransform>();
@@ -177,13 +174,12 @@ public class ArrowController : MonoBehaviour
             // Below speed 5 the direction is unreliable, so no steering torque is applied.
             if (velocity.magnitude > 5)
             {
-                float targetAngle; Quaternion targetRotation = UniversalFunc.vector2toQuaternion(rb2d.velocity, 0f);
-                targetAngle = targetRotation.eulerAngles.z;
-                float selfAngle; selfAngle = base.transform.eulerAngles.z;
+                float targetAngle = UniversalFunc.vector2toQuaternion(rb2d.velocity, 0f).eulerAngles.z;
+                float selfAngle = transform.eulerAngles.z;
                 float scaleAngle = offsetOfAngle(selfAngle, targetAngle);
                 // Torque grows with the angle error, the speed and the error fraction: a 90° error
-                // at speed 10 gives 10 * 150 * 0.5 = 750 times the sign from laydau.
-                rb2d.AddTorque(UniversalFunc.laydau(scaleAngle) * rb2d.velocity.magnitude * flyingRotalAdatability * (Mathf.Abs(scaleAngle) / 180), ForceMode2D.Force);
+                // at speed 10 gives 10 * 150 * 0.5 = 750 times its sign.
+                rb2d.AddTorque(Mathf.Sign(scaleAngle) * rb2d.velocity.magnitude * flyingRotationAdaptability * (Mathf.Abs(scaleAngle) / 180), ForceMode2D.Force);
             }
         }
 
@@ -228,7 +224,7 @@ public class ArrowController : MonoBehaviour
             return;
         }
 
-        Vector2 trans = base.transform.rotation * ((Vector3)(new Vector2(1, 0)));
+        Vector2 trans = transform.rotation * Vector3.right;
         Vector2 force2=getForceByVector(trans, shotPoint - transform.position, Physics2D.gravity*rb2d.gravityScale);
         if (!( float.IsNaN(force2.x)|| float.IsNaN(force2.y))){
             shot(Mathf.Min(force2.magnitude, maxForce));
@@ -270,7 +266,7 @@ public class ArrowController : MonoBehaviour
         // The anchor is stored in the target's local space so the arrow follows a moving body.
         if (collider.attachedRigidbody)  //  if target object has a rigidbody , we attach to this body
         {
-            fixedJoint.anchor = new Vector2(0, 0);
+            fixedJoint.anchor = Vector2.zero;
             fixedJoint.connectedAnchor = collider.attachedRigidbody.transform.InverseTransformPoint(transform.position);
             fixedJoint.connectedBody = collider.attachedRigidbody;
         }
@@ -279,9 +275,9 @@ public class ArrowController : MonoBehaviour
             fixedJoint.connectedAnchor = transform.position;
         }
 
-        if (md > 100)
+        if (damage > 100)
         {
-            image.sprite = this.arrowImage;
+            image.sprite = this.superArrowHitImage;
         }
         else
         {
@@ -375,7 +371,7 @@ public class ArrowController : MonoBehaviour
         hit(collision);
         _onCollider = false;
     }
-    StickmanArcherController shooterOfBoom=null;
+    StickmanArcherController shieldOwner=null;
     private void hit(Collision2D collision)
     {
         // At least two records are needed to rebuild a path; otherwise the hit is ignored.
@@ -385,17 +381,17 @@ public class ArrowController : MonoBehaviour
         }
         // Touching a shield records the shield's archer. Later hits on that archer are then
         // ignored.
-        if ((collision.collider).tag.Equals("Shield"))
+        if (collision.collider.tag.Equals("Shield"))
         {
-            shooterOfBoom = (collision.collider.transform.parent).GetComponentInChildren<StickmanArcherController>();
+            shieldOwner = collision.collider.transform.parent.GetComponentInChildren<StickmanArcherController>();
         }
         
         if(UniversalFunc.isExist(collision.collider.tag,collidableTags)){
             return;
         }
         if (
-            shooterOfBoom != null
-            && collision.collider.GetComponentInParent<StickmanArcherController>() == shooterOfBoom
+            shieldOwner != null
+            && collision.collider.GetComponentInParent<StickmanArcherController>() == shieldOwner
            )
         {
 
@@ -405,27 +401,26 @@ public class ArrowController : MonoBehaviour
 
         Vector2 relativeVelocity = collision.relativeVelocity;
         var colRB = collision.collider.attachedRigidbody;
-        var arrowRB = GetComponent<Rigidbody2D>();
         Vector2 origin=this.transformRecord.records[0].position;
         // The path from the oldest record is extended to twice the recorded span, so the raycast
         // reaches the surface.
-        Vector3 goal = Vector2.LerpUnclamped(this.transformRecord.records[0].position, this.transformRecord.records[this.transformRecord.records.Length - 1].position, 2);
+        Vector2 goal = Vector2.LerpUnclamped(this.transformRecord.records[0].position, this.transformRecord.records[this.transformRecord.records.Length - 1].position, 2);
         Vector2 hitPoint = getHitPoint(origin,goal,collision.collider.gameObject);
         // If the raycast missed the collider, the physics contact point is used instead.
-        if (hitPoint == (Vector2)goal) {
+        if (hitPoint == goal) {
             hitPoint = collision.contacts[0].point;
         }
         Quaternion recordedRot = this.transformRecord.records[this.transformRecord.records.Length - 1].rotation;
-        float angleOfArrowAndInjurly = Quaternion.Angle(Quaternion.FromToRotation(Vector2.right,relativeVelocity), recordedRot);
+        float angleOfArrowAndVelocity = Quaternion.Angle(Quaternion.FromToRotation(Vector2.right,relativeVelocity), recordedRot);
         // The angle is folded into 0–90, so flying backward counts the same as forward.
-        if (angleOfArrowAndInjurly > 90)
+        if (angleOfArrowAndVelocity > 90)
         {
-            angleOfArrowAndInjurly = 180 - angleOfArrowAndInjurly;
+            angleOfArrowAndVelocity = 180 - angleOfArrowAndVelocity;
         }
         // speedAdd is in 0..1 and reaches 1 at speed 800. angleAdd is 1 head-on and 0 at a grazing
         // 90°. For example, speed 400 head-on gives add ≈ 0.52.
-        float speedAdd = Mathf.Pow(Mathf.Min(flyingRotalRangeCal, relativeVelocity.magnitude) / flyingRotalRangeCal,0.95f);
-        float angleAdd = Mathf.Pow(((90 - angleOfArrowAndInjurly) / 90),4);
+        float speedAdd = Mathf.Pow(Mathf.Min(fullPiercingSpeed, relativeVelocity.magnitude) / fullPiercingSpeed,0.95f);
+        float angleAdd = Mathf.Pow(((90 - angleOfArrowAndVelocity) / 90),4);
         float add = speedAdd * angleAdd;
         // Higher sharpness lowers the threshold; at sharpness 1, add must exceed 0.1 for the arrow
         // to stick.
@@ -449,8 +444,7 @@ public class ArrowController : MonoBehaviour
             {
                 invokeDestroy(destroyDelay);
             }
-            onHit.Invoke(md, this, collision);
-            Vector2 scale = transform.lossyScale;
+            onHit.Invoke(damage, this, collision);
         }
     }
     /// <summary>
@@ -471,9 +465,9 @@ public class ArrowController : MonoBehaviour
     }
     public void stopDestroy()
     {
-        if(destoryCoroutine!=null)
-            StopCoroutine(destoryCoroutine);
-        destoryCoroutine = null;
+        if(destroyCoroutine!=null)
+            StopCoroutine(destroyCoroutine);
+        destroyCoroutine = null;
 
     }
     /// <summary>
@@ -482,7 +476,7 @@ public class ArrowController : MonoBehaviour
     public void invokeDestroy(float delay)
     {
         stopDestroy();
-        destoryCoroutine = StartCoroutine(Destroy(delay));
+        destroyCoroutine = StartCoroutine(Destroy(delay));
 
     }
     IEnumerator Destroy(float delay) {
@@ -495,8 +489,8 @@ public class ArrowController : MonoBehaviour
     /// </summary>
     Vector2 getHitPoint(Vector2 origin,Vector2 goal,GameObject obj)
     {
-        Vector2 reflect = goal - origin;
-        RaycastHit2D[] hits=Physics2D.RaycastAll(origin, reflect, reflect.magnitude);
+        Vector2 direction = goal - origin;
+        RaycastHit2D[] hits=Physics2D.RaycastAll(origin, direction, direction.magnitude);
         foreach (RaycastHit2D h in hits)
         {
             if (h.collider.transform.gameObject == obj)
@@ -521,9 +515,9 @@ public class ArrowController : MonoBehaviour
     private class TransformRecord {
         public TransformStatus[] records;
         private Transform origin;
-        public TransformRecord(int lenght, Transform _origin)
+        public TransformRecord(int length, Transform _origin)
         {
-            this.records = new TransformStatus[lenght];
+            this.records = new TransformStatus[length];
             origin = _origin;
             for (int i = 0; i < this.records.Length; i++)
             {

@@ -165,7 +165,7 @@ public class BowController : MonoBehaviour {
 		ac.onHit.AddListener(arrowHit);
 		// The shot arrow takes the current mana before it is reset to 100, so a super charge
 		// applies to this one arrow only.
-		ac.md = this.me;
+		ac.damage = this.me;
 		me = 100;
 	}
 

@@ -19,10 +19,6 @@ public static class UniversalFunc {
 		return d - 180;
 	}
 
-	public static float laydau(float x) {
-		return x > 0 ? 1 : (x < 0 ? -1 : 0);
-	}
-
 	public static bool isExist(string s, string[] list) {
 		return list != null && System.Array.IndexOf (list, s) >= 0;
 	}
