@@ -29,10 +29,10 @@ public class AutomaticSpawnController : MonoBehaviour {
 		Vector3 spawnStickarcherPos = getRandomPosition (parent, rect);
 
 		//Check Overlap
-		RectTransform[] childrens = getChildrens (transform);
+		RectTransform[] children = getChildren (transform);
 		int numOfCheck = 0;
 		// At most 10 retries; after that the last position is used even if it overlaps.
-		while (isOverlap (spawnStickarcherPos, rect, childrens) && numOfCheck < 10) {
+		while (isOverlap (spawnStickarcherPos, rect, children) && numOfCheck < 10) {
 			numOfCheck++;
 			spawnStickarcherPos = getRandomPosition (parent, rect);
 		}
@@ -59,12 +59,7 @@ public class AutomaticSpawnController : MonoBehaviour {
 		}
 	}
 
-	/// <summary>
-	/// Gets the childrens.
-	/// </summary>
-	/// <returns>The childrens.</returns>
-	/// <param name="parent">Parent.</param>
-	public static RectTransform[] getChildrens(Transform parent) {
+	public static RectTransform[] getChildren(Transform parent) {
 		RectTransform[] rects = new RectTransform[parent.transform.childCount];
 
 		for (int i = 0; i < parent.transform.childCount; i++) {
@@ -75,14 +70,8 @@ public class AutomaticSpawnController : MonoBehaviour {
 	}
 
 
-	/// <summary>
-	/// Determines if is overlap the specified pos rect child.
-	/// </summary>
-	/// <returns><c>true</c> if is overlap the specified pos rect child; otherwise, <c>false</c>.</returns>
-	/// <param name="pos">World Position.</param>
-	/// <param name="child">Child.</param>
-	bool isOverlap(Vector3 pos, RectTransform rect, RectTransform[] childrems) {
-		foreach (RectTransform child in childrems) {
+	bool isOverlap(Vector3 pos, RectTransform rect, RectTransform[] children) {
+		foreach (RectTransform child in children) {
 			if (isOverlap (pos, rect, child)) {
 				return true;
 			}
@@ -110,8 +99,7 @@ public class AutomaticSpawnController : MonoBehaviour {
 		Vector3 rectSizeOnParent = parent.TransformVector (rect.rect.size / 2);
 		Vector2 min = parent.TransformPoint (parent.rect.min) + rectSizeOnParent;
 		Vector2 max = parent.TransformPoint (parent.rect.max) - rectSizeOnParent;
-		Vector3 randomPos = new Vector2 (Random.Range (min.x, max.x), Random.Range (min.y, max.y));
-		return randomPos;
+		return new Vector2 (Random.Range (min.x, max.x), Random.Range (min.y, max.y));
 	}
 
 	void oldStickarcherDie(AutomaticStickmanController child) {

@@ -20,7 +20,7 @@ public class AutomaticStickmanController : MonoBehaviour {
 	public float maxForce = 400;
 	public float minNAngle = 0.3f;
 	public float maxNAngle = 1f;
-	private StickmanArcherCharacter go;
+	private StickmanArcherCharacter rival;
 	private Transform firePoint;
 	int shootCount = 0;
 	int minChance = 3;
@@ -67,12 +67,12 @@ public class AutomaticStickmanController : MonoBehaviour {
 	void updateRival(){
 		// Keeps the current rival while it exists; a destroyed one compares equal to null, so the
 		// search runs again.
-		if (go == null) {
+		if (rival == null) {
 			foreach (string tag in rivalsTag) {
 				var r = GameObject.FindGameObjectWithTag (tag);
 				if (r != null) {
-					go = r.GetComponent<StickmanArcherCharacter> ();
-					if (go != null) {
+					rival = r.GetComponent<StickmanArcherCharacter> ();
+					if (rival != null) {
 						break;
 					}
 				}
@@ -85,20 +85,20 @@ public class AutomaticStickmanController : MonoBehaviour {
 			return;
 		}
 		updateRival ();
-		if (go == null) {
+		if (rival == null) {
 			return;
 		}
         float r = UnityEngine.Random.Range(0.0f, 1F);
         // Adds r times maxForce, not the range: with 200 and 400 the force runs from 200 to 600,
         // not 200 to 400.
         float f = minForce + r * maxForce;
-        float vairablesAngle = UnityEngine.Random.Range(minNAngle, maxNAngle);
+        float turnAngle = UnityEngine.Random.Range(minNAngle, maxNAngle);
 
         // A rival level with or above this archer (within 100 units below) or on a moving object
         // gets a fixed 0.5.
-        if (go.archer.transform.position.y >= archer.transform.position.y - 100F || go.GetComponentInParent<MovableObject>() != null)
+        if (rival.archer.transform.position.y >= archer.transform.position.y - 100F || rival.GetComponentInParent<MovableObject>() != null)
         {
-            vairablesAngle = 0.5F;
+            turnAngle = 0.5F;
         }
         // A stationary archer placed high (local y over 100) always keeps a random angle,
         // overriding the line above.
@@ -106,26 +106,26 @@ public class AutomaticStickmanController : MonoBehaviour {
         {
             if (archer.transform.localPosition.y>100F)
             {
-                vairablesAngle = UnityEngine.Random.Range(minNAngle, maxNAngle);
+                turnAngle = UnityEngine.Random.Range(minNAngle, maxNAngle);
             }
         }
 		shootCount++;
-		float flla = 0.0f;
+		float accuracy = 0.0f;
 		// Random.Range with ints excludes the maximum, so with 3 and 6 the threshold is 3, 4 or 5;
 		// chance restarts at 1 after the aimed shot, so two to four misses fall between aimed
 		// shots.
 		if (chance >= UnityEngine.Random.Range (perfectShotCountMin, perfectShotCountMax)) {
             chance = 0;
             minChance = UnityEngine.Random.Range(3, 6);
-            // flla 1 picks a point anywhere on the target; -1 makes getRandomPosition pick a point
+            // accuracy 1 picks a point anywhere on the target; -1 makes getRandomPosition pick a point
             // outside it.
-            flla = 1f;
+            accuracy = 1f;
 		} else {
-			flla = -1f;
+			accuracy = -1f;
 		}
 
         chance++;
-        StartCoroutine (orderShot(vairablesAngle, f, 1f, 1f, go.archer.transform, flla));
+        StartCoroutine (orderShot(turnAngle, f, 1f, 1f, rival.archer.transform, accuracy));
     }
 
 	Vector2 getRandomPosition(RectTransform t,float a){
@@ -150,7 +150,7 @@ public class AutomaticStickmanController : MonoBehaviour {
 			return result;
 		}
 		// A target on a moving object is aimed at a random point along its path between the two
-		// children of "StickmanMovePoint", raised by half the target height; flla is ignored here.
+		// children of "StickmanMovePoint", raised by half the target height; accuracy is ignored here.
 		var movePoint = movableObject.transform.parent.Find ("StickmanMovePoint");
 		Vector2 size = t.TransformVector (t.rect.size/2);
 
@@ -169,33 +169,31 @@ public class AutomaticStickmanController : MonoBehaviour {
 		return start;
 	}
 
-	IEnumerator orderShot(float turnAngle, float initVelocity, float bowCharge, float minBow, Transform target, float flla) {
+	IEnumerator orderShot(float turnAngle, float initVelocity, float bowCharge, float delay, Transform target, float accuracy) {
 
-		// Timeline after this wait: the bow turns over startAngle seconds, the string pulls for
-		// 0.3 s beginning at startAngle, and the arrow leaves at startAngle + 0.3 + bowCharge.
-		yield return new WaitForSeconds(minBow);
+		// Timeline after this wait: the bow turns over turnTime seconds, the string pulls for
+		// 0.3 s beginning at turnTime, and the arrow leaves at turnTime + 0.3 + bowCharge.
+		yield return new WaitForSeconds(delay);
 
-		var minForceHalf = Mathf.Max(Mathf.Min(1f,(initVelocity-minForce)/maxForce));
 		// The turn angle doubles as a time: half of it is the bow-turn duration in seconds.
-		var startAngle = turnAngle*1/2;
-		var maxRange = 0.3f;
+		var turnTime = turnAngle/2;
+		var pullTime = 0.3f;
 
-		StartCoroutine (bow (turnAngle, startAngle+0, 0));
+		StartCoroutine (bow (turnAngle, turnTime, 0));
 
-		var initBowCharge =  minForce / (float)(minForce+maxForce);
-		StartCoroutine (pull (1f, maxRange, startAngle));
+		StartCoroutine (pull (1f, pullTime, turnTime));
 
 
-		StartCoroutine (shot (initVelocity, target,flla,startAngle+maxRange+bowCharge));
+		StartCoroutine (shot (initVelocity, target,accuracy,turnTime+pullTime+bowCharge));
 	}
 
-	IEnumerator bow(float turnAngle,float changeValue,float bowTime){
-		yield return new WaitForSeconds(bowTime);
+	IEnumerator bow(float turnAngle,float time,float delay){
+		yield return new WaitForSeconds(delay);
 
 		Hashtable ht = new Hashtable();
 		ht.Add ("from", 0);
 		ht.Add ("to", turnAngle);
-		ht.Add ("time", changeValue);
+		ht.Add ("time", time);
 		ht.Add ("easeType", "linear");
 		ht.Add ("onupdate", "bowingUpdate");
 		iTween.ValueTo(gameObject,ht);
@@ -203,13 +201,13 @@ public class AutomaticStickmanController : MonoBehaviour {
 	void bowingUpdate(float value){
 		archer.archer.bowling (-1F, value);
 	}
-	IEnumerator pull(float changeValue,float bowTime,float intervalTime){
-		yield return new WaitForSeconds(intervalTime);
+	IEnumerator pull(float changeValue,float time,float delay){
+		yield return new WaitForSeconds(delay);
 
 		Hashtable ht = new Hashtable();
 		ht.Add ("from", 0);
 		ht.Add ("to", changeValue);
-		ht.Add ("time", bowTime);
+		ht.Add ("time", time);
 		ht.Add ("easeType", "linear");
 		ht.Add ("onupdate", "pullingUpdate");
 		iTween.ValueTo(gameObject,ht);
@@ -218,14 +216,14 @@ public class AutomaticStickmanController : MonoBehaviour {
 		archer.archer.bowling (value, -1F);
 	}
 
-	IEnumerator shot(float power, Transform target, float flla,float interval){
+	IEnumerator shot(float power, Transform target, float accuracy,float interval){
 		yield return new WaitForSeconds(interval);
 
 		// NaN coordinates are passed on when there is no target.
 		Vector2 startPos = new Vector2(float.NaN,float.NaN);
 
 		if (target != null) {
-			startPos = getRandomPosition (target.GetComponent<RectTransform> (), flla);
+			startPos = getRandomPosition (target.GetComponent<RectTransform> (), accuracy);
 		}
 
 		archer.archer.shot (power, startPos);
