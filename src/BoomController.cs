@@ -19,7 +19,7 @@ public class BoomController : MonoBehaviour {
     /// Trigger colliders are ignored. The flag makes the bomb explode only once, even if several
     /// contacts arrive.
     /// </summary>
-    private void OnBoomCollision(GameObject arrowBoomerang, Collider2D collider) {
+    private void OnBoomCollision(GameObject bomb, Collider2D collider) {
         if (collider.isTrigger)
         {
             return;
@@ -29,7 +29,7 @@ public class BoomController : MonoBehaviour {
             return;
         }
         _onBoomCollider = true;
-        bool mayBeExit = calculateExplosion(collider);
+        bool killed = calculateExplosion(collider);
         Transform boom = transform.Find("Exploder");
          Transform image = transform.Find("Image");
          GetComponent<Image>().enabled = false;
@@ -38,7 +38,7 @@ public class BoomController : MonoBehaviour {
          Destroy(boom.gameObject, 0.2f);
          // The object lingers 1 s so the explosion sound and image can finish.
          Destroy(gameObject,1);
-         if (mayBeExit)
+         if (killed)
          {
              audioSource.PlayOneShot(damageExplode);
          }
@@ -53,7 +53,7 @@ public class BoomController : MonoBehaviour {
     /// </summary>
     bool calculateExplosion(Collider2D hitCollider) {
 
-        bool shooted = false;
+        bool killed = false;
         if (hitCollider.transform.GetComponent<ArrowController>() != null)
         {
             Destroy(hitCollider.gameObject);
@@ -75,11 +75,11 @@ public class BoomController : MonoBehaviour {
                 {
                     // The death direction points from the bomb to the collider.
                     stickMan.die(null, collider.transform.position - transform.position);
-                    shooted = true;
+                    killed = true;
                 }
 
             }
         }
-        return shooted;
+        return killed;
     }
 }

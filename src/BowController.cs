@@ -11,7 +11,7 @@ using UnityEngine.Events;
 /// </summary>
 public class BowController : MonoBehaviour {
 
-	#region arrow infomation
+	#region arrow information
 	private RectTransform panel;
 
 	private RectTransform arrow;
@@ -33,17 +33,17 @@ public class BowController : MonoBehaviour {
 	private StickmanArcherCharacter sac;
 	private ParticleSystem fireEffect;
 
-	private float mana = 100;
+	private float _arrowDamage = 100;
 	/// <summary>
 	/// Setting this above 100 swaps in the super arrow sprite and turns on a fire effect, which is
 	/// created once and reused after that. Setting 100 or less restores the normal sprite and hides
 	/// the effect.
 	/// </summary>
-	public float me
+	public float arrowDamage
 	{
 		get
 		{
-			return mana;
+			return _arrowDamage;
 		}
 		set
 		{
@@ -66,7 +66,7 @@ public class BowController : MonoBehaviour {
 					e.gameObject.SetActive(false);
 				}
 			}
-			mana = value;
+			_arrowDamage = value;
 		}
 	}
 
@@ -85,7 +85,7 @@ public class BowController : MonoBehaviour {
 		// The second bowstring is a copy at the same sibling index, so both strings draw at the
 		// same depth. One runs from the arrow nock to the top corner and the other to the bottom
 		// corner.
-		lineCopy = Instantiate(line, line.transform.parent) as RectTransform;
+		lineCopy = Instantiate(line, line.parent);
 		lineCopy.SetSiblingIndex(line.GetSiblingIndex());
 		
 		// Needs panel, arrow and both lines assigned above, so it must stay after them.
@@ -138,7 +138,7 @@ public class BowController : MonoBehaviour {
 		return arrow.TransformPoint(new Vector2(arrow.rect.max.x, arrow.rect.center.y));
 	}
 
-	public void shot(float f, Vector3 ts)
+	public void shot(float force, Vector3 target)
 	{
 		// While the reloaded arrow is hidden no shot fires, so a shot made during reload is
 		// dropped.
@@ -159,19 +159,19 @@ public class BowController : MonoBehaviour {
 		}
 		ArrowController ac = newArrow.GetComponent<ArrowController>();
 
-		ac.shot(f, ts);
+		ac.shot(force, target);
 
 		StartCoroutine(reloadArrow(arrowLoadingTime));
 		ac.onHit.AddListener(arrowHit);
-		// The shot arrow takes the current mana before it is reset to 100, so a super charge
+		// The shot arrow takes the current damage before it is reset to 100, so a super charge
 		// applies to this one arrow only.
-		ac.damage = this.me;
-		me = 100;
+		ac.damage = this.arrowDamage;
+		arrowDamage = 100;
 	}
 
 	private RectTransform genNewArrow(Transform parent)
 	{
-		RectTransform newArrow = (Instantiate(arrowPrefab.transform, parent) as Transform).GetComponent<RectTransform>();
+		RectTransform newArrow = Instantiate(arrowPrefab.transform, parent).GetComponent<RectTransform>();
 
 		newArrow.GetComponent<ArrowController>().onHit.AddListener(OnArrowHit);
 
@@ -205,11 +205,11 @@ public class BowController : MonoBehaviour {
 		// Looks up the hit collider's nearest CharacterDamageReceiver parent. A hit on anything
 		// without one does no damage, and the arrow keeps its pending destroy.
 		Transform ct = UniGOFunc.getParent(c.collider.transform, typeof(CharacterDamageReceiver));
-		CharacterDamageReceiver sac = ct.GetComponent<CharacterDamageReceiver>();
-		if(sac == null) return;
+		CharacterDamageReceiver receiver = ct.GetComponent<CharacterDamageReceiver>();
+		if(receiver == null) return;
 
 		ac.stopDestroy();
-		sac.beHit(damage, c);
+		receiver.beHit(damage, c);
 	}
 	#endregion
 
@@ -263,15 +263,15 @@ public class BowController : MonoBehaviour {
 
 		ac.shot(0, new Vector2(float.NaN, float.NaN));
 		ac.onHit.AddListener(arrowHit);
-		Rigidbody2D ap = ac.GetComponent<Rigidbody2D>();
+		Rigidbody2D arrowBody = ac.GetComponent<Rigidbody2D>();
 		// The arrow impulse is scaled by mass and gravityScale, so the same push gives the same
 		// motion whatever the arrow's weight settings.
-		ap.AddForce(exertArrowForce * ap.mass * ap.gravityScale, ForceMode2D.Impulse);
+		arrowBody.AddForce(exertArrowForce * arrowBody.mass * arrowBody.gravityScale, ForceMode2D.Impulse);
 
-		Rigidbody2D bp = GetComponent<Rigidbody2D>();
-		bp.simulated = true;
-		bp.constraints = RigidbodyConstraints2D.None;
-		bp.AddForce(exertBowForce * bp.mass, ForceMode2D.Impulse);
+		Rigidbody2D bowBody = GetComponent<Rigidbody2D>();
+		bowBody.simulated = true;
+		bowBody.constraints = RigidbodyConstraints2D.None;
+		bowBody.AddForce(exertBowForce * bowBody.mass, ForceMode2D.Impulse);
 
 		pullTheBow(0);
 		

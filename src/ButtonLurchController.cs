@@ -58,7 +58,7 @@ public class ButtonLurchController : MonoBehaviour {
 
             EventTrigger.Entry entryPointerDown = new EventTrigger.Entry();
             entryPointerDown.eventID = EventTriggerType.PointerDown;
-            entryPointerDown.callback.AddListener(onPointerEnter);
+            entryPointerDown.callback.AddListener(onPointerDown);
             eventTrigger.triggers.Add(entryPointerDown);
 
             EventTrigger.Entry entryPointerClick = new EventTrigger.Entry();
@@ -77,16 +77,15 @@ public class ButtonLurchController : MonoBehaviour {
         {
             if(Input.GetMouseButtonDown(0))
             {
-                RectTransform _boundingBox = GetComponent<RectTransform>();
+                RectTransform boundingBox = GetComponent<RectTransform>();
                 
-                // Assumes a main camera and a canvas whose world space matches it; rect.min and
-                // rect.max are the lower-left and upper-right corners.
+                // Assumes a main camera and a canvas whose world space matches it.
                 Vector2 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-                Vector2 _v1TopLeftPosition = _boundingBox.TransformPoint(_boundingBox.rect.min);
-                Vector2 _v1BottomRightPosition = _boundingBox.TransformPoint(_boundingBox.rect.max);
-                if (point.x > _v1TopLeftPosition.x && point.x < _v1BottomRightPosition.x && point.y > _v1TopLeftPosition.y && point.y < _v1BottomRightPosition.y)
+                Vector2 minPosition = boundingBox.TransformPoint(boundingBox.rect.min);
+                Vector2 maxPosition = boundingBox.TransformPoint(boundingBox.rect.max);
+                if (point.x > minPosition.x && point.x < maxPosition.x && point.y > minPosition.y && point.y < maxPosition.y)
                 {
-                    onPointerEnter();
+                    onPointerDown();
                     // Remembers the press so a release only counts as a click if it also began
                     // inside.
                     m_isPress = true;
@@ -98,13 +97,13 @@ public class ButtonLurchController : MonoBehaviour {
             }
             if(Input.GetMouseButtonUp(0))
             {
-                RectTransform _boundingBox = GetComponent<RectTransform>();
+                RectTransform boundingBox = GetComponent<RectTransform>();
                 Vector2 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-                Vector2 _v1TopLeftPosition = _boundingBox.TransformPoint(_boundingBox.rect.min);
-                Vector2 _v1BottomRightPosition = _boundingBox.TransformPoint(_boundingBox.rect.max);
+                Vector2 minPosition = boundingBox.TransformPoint(boundingBox.rect.min);
+                Vector2 maxPosition = boundingBox.TransformPoint(boundingBox.rect.max);
                 // Both ends of the tap must fall inside the bounds; pressing outside and releasing
                 // inside does nothing.
-                if (point.x > _v1TopLeftPosition.x && point.x < _v1BottomRightPosition.x && point.y > _v1TopLeftPosition.y && point.y < _v1BottomRightPosition.y && m_isPress)
+                if (point.x > minPosition.x && point.x < maxPosition.x && point.y > minPosition.y && point.y < maxPosition.y && m_isPress)
                 {
                     onPointerClicked();
                 }
@@ -118,7 +117,7 @@ public class ButtonLurchController : MonoBehaviour {
         onClicked.Invoke();
     }
 
-    void onPointerEnter(BaseEventData data=null)
+    void onPointerDown(BaseEventData data=null)
     {
         // Disabled buttons still get EventTrigger callbacks, so this check is what blocks the
         // bounce, sound and onTouched.
@@ -155,7 +154,7 @@ public class ButtonLurchController : MonoBehaviour {
         while (isPlaying)
         {
             realTimeEnd = Time.realtimeSinceStartup;
-            realTimeDelta = realTimeEnd - realTimeStart; ;
+            realTimeDelta = realTimeEnd - realTimeStart;
             realTimeStart = realTimeEnd;
             time += realTimeDelta;
             

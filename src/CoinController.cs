@@ -44,8 +44,8 @@ public class CoinController : MonoBehaviour {
         // The shop is created once and reused on later calls.
         if(m_ShopCoin == null)
         {
-            var shopcoin = Instantiate(Resources.Load("ShopCoins", typeof(Transform)) as Transform, UniGOFunc.uppderCanvas().transform);
-            m_ShopCoin = shopcoin.GetComponent<ShopCoinController>();
+            var shopCoin = Instantiate(Resources.Load("ShopCoins", typeof(Transform)) as Transform, UniGOFunc.upperCanvas().transform);
+            m_ShopCoin = shopCoin.GetComponent<ShopCoinController>();
         }
         m_ShopCoin.show();
        

@@ -30,7 +30,7 @@ public class CollectedCoinController : MonoBehaviour {
         for (int i = 0; i < coin.childCount;i++){
             var c = coin.GetChild(i);
             // Children collapse onto the coin's own centre over fadeInTime.
-            iTween.MoveTo(c.gameObject, iTween.Hash("position", new Vector3(0, 0, 0), "islocal", true, "easeType", "linear", "time", fadeInTime));
+            iTween.MoveTo(c.gameObject, iTween.Hash("position", Vector3.zero, "islocal", true, "easeType", "linear", "time", fadeInTime));
            
         }
         

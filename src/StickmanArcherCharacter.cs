@@ -203,10 +203,10 @@ public class StickmanArcherCharacter : MonoBehaviour {
 		if (!archer.alive)
 			return false;
 		// Values above 100 mark an active super arrow, so a second pickup does nothing until the
-		// bow speed drops again.
-		if (archer.bow.me > 100)
+		// bow's arrow damage drops again.
+		if (archer.bow.arrowDamage > 100)
 			return false;
-		archer.bow.me = 200;
+		archer.bow.arrowDamage = 200;
 		return true;
 	}
 

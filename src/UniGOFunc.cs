@@ -43,7 +43,7 @@ public static class UniGOFunc {
 	}
 
 	// The live canvas drawn on top.
-	public static Canvas uppderCanvas() {
+	public static Canvas upperCanvas() {
 		Canvas top = null;
 		foreach (Canvas c in Object.FindObjectsOfType<Canvas> ())
 			if (top == null || c.sortingOrder > top.sortingOrder)

@@ -54,7 +54,7 @@ public class ItemTests : Play
         var item = Drop(i, 460, 356);
         Shoot();
         Assert.True(item == null);
-        bool[] applied = { p.GetComponentInChildren<ShieldController>() != null, p.health.currentHealth == 150, Enemy().frozen, p.archer.bow.me == 200 };
+        bool[] applied = { p.GetComponentInChildren<ShieldController>() != null, p.health.currentHealth == 150, Enemy().frozen, p.archer.bow.arrowDamage == 200 };
         Assert.Equal(Enumerable.Range(0, 4).Select(k => k == i), applied);
         Host.Run(5);
         // shield 5 s and freeze 3 s are over
@@ -128,7 +128,7 @@ public class ItemTests : Play
         Host.Tap("Canvas/ItemPanel/" + b);
         Host.Frame();
         Assert.Equal(100 - price, GamePref.getCoin());
-        bool[] applied = { p.GetComponentInChildren<ShieldController>() != null, p.health.currentHealth == 150, Enemy().frozen, p.archer.bow.me == 200 };
+        bool[] applied = { p.GetComponentInChildren<ShieldController>() != null, p.health.currentHealth == 150, Enemy().frozen, p.archer.bow.arrowDamage == 200 };
         Assert.Equal(new[] { "shield", "health", "freeze", "superarrow" }.Select(n => n == b), applied);
         Host.Tap("Canvas/ItemPanel/" + b);
         Assert.Equal(100 - price - (b == "health" ? price : 0), GamePref.getCoin());
