@@ -10,11 +10,11 @@ public class SaveMeMenuController : MonoBehaviour
 
     private CountdownController countdown;
 
-    private bool showing = false;
+    private bool bought = false;
 
     private bool buying = false;
 
-    private int gCost = 500;
+    private int coinCost = 500;
 
     private void Awake()
     {
@@ -30,9 +30,8 @@ public class SaveMeMenuController : MonoBehaviour
         //Countdown
         Text timeText = this.transform.Find("Panel/Time/Value").GetComponent<Text>();
         // Old countdowns are removed so that reopening the menu never runs two timers together.
-        CountdownController[] componentsExis = timeText.GetComponents<CountdownController>();
-        foreach (CountdownController exis in componentsExis)
-            Destroy(exis);
+        foreach (CountdownController oldCountdown in timeText.GetComponents<CountdownController>())
+            Destroy(oldCountdown);
         countdown = timeText.gameObject.AddComponent<CountdownController>();
         countdown.duration = 10f;
         countdown.onCountFinish = new UnityEvent();
@@ -43,15 +42,15 @@ public class SaveMeMenuController : MonoBehaviour
             this.animator = GetComponent<Animator>();
         animator.SetBool("show", true);
         // Cleared so closeMenu works again for this showing.
-        showing = false;
+        bought = false;
         raycastTarget(true);
     }
 
     public void buyByCoin()
     {
-        if (GamePref.getCoin() >= gCost)
+        if (GamePref.getCoin() >= coinCost)
         {
-            GamePref.addCoin(-gCost);
+            GamePref.addCoin(-coinCost);
             this.buyComplete();
             this.updateCoinUI();
         }
@@ -95,7 +94,7 @@ public class SaveMeMenuController : MonoBehaviour
     {
         // Set before anything else so a countdown finishing during the hide animation cannot also
         // trigger onClose.
-        showing = true;
+        bought = true;
         this.animator.SetBool("show", false);
         countdown.onCountFinish = new UnityEvent();
         countdown.resetTime();
@@ -103,7 +102,7 @@ public class SaveMeMenuController : MonoBehaviour
         // instead.
         if (this.gameObject.activeInHierarchy && this.gameObject.activeSelf)
         {
-            StartCoroutine(this.deactiveGameObject(1f));
+            StartCoroutine(this.deactivateGameObject(1f));
         }
         else
         {
@@ -113,7 +112,7 @@ public class SaveMeMenuController : MonoBehaviour
         this.raycastTarget(false);
     }
 
-    IEnumerator deactiveGameObject(float delay)
+    IEnumerator deactivateGameObject(float delay)
     {
         yield return new WaitForSeconds(delay);
         this.gameObject.SetActive(false);
@@ -123,7 +122,7 @@ public class SaveMeMenuController : MonoBehaviour
     {
         // Once the player has bought or is watching an ad, closing is ignored so onClose and
         // onBuyComplete never both fire.
-        if (buying || showing)
+        if (buying || bought)
             return;
         this.gameObject.SetActive(false);
         countdown.onCountFinish = new UnityEvent();

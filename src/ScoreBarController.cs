@@ -1,6 +1,6 @@
 public interface ScoreBarInterface{
-	void addScore(int a, UnityEngine.Vector2 b);
-	void initValue(int a);
+	void addScore(int scoreValue, UnityEngine.Vector2 originPosition);
+	void initValue(int newScore);
 }
 
 public class ScoreBarController : UnityEngine.MonoBehaviour, ScoreBarInterface {

@@ -100,20 +100,20 @@ public class StickmanArcherController : MonoBehaviour {
         if (body != null)
             body.AddForce(impulse, ForceMode2D.Impulse);
 
-        float minXForse = 20, maxXForse = 50;
-        float minYForse = 20, maxYForse = 30;
-        float xForse = Random.Range(minXForse, maxXForse);
-        float yForse = Random.Range(minYForse, maxYForse);
-        float forseDirForAngle1 = Random.Range(-45f, 60f);
-        float forseDirForAngle2 = Random.Range(135f, 45f);
+        float minBowForce = 20, maxBowForce = 50;
+        float minArrowForce = 20, maxArrowForce = 30;
+        float bowForce = Random.Range(minBowForce, maxBowForce);
+        float arrowForce = Random.Range(minArrowForce, maxArrowForce);
+        float bowForceAngle = Random.Range(-45f, 60f);
+        float arrowForceAngle = Random.Range(135f, 45f);
         // Any impulse with x below 90, including all leftward ones, mirrors both bow force angles
         // about the vertical.
         if (impulse.x < 90)
         {
-            forseDirForAngle1 = 180 - forseDirForAngle1;
-            forseDirForAngle2 = 180 - forseDirForAngle2;
+            bowForceAngle = 180 - bowForceAngle;
+            arrowForceAngle = 180 - arrowForceAngle;
         }
-        bow.onTheWorld(Quaternion.Euler(0, 0, forseDirForAngle1) * new Vector2(xForse, 0), Quaternion.Euler(0, 0, forseDirForAngle2) * new Vector2(yForse, 0));
+        bow.onTheWorld(Quaternion.Euler(0, 0, bowForceAngle) * new Vector2(bowForce, 0), Quaternion.Euler(0, 0, arrowForceAngle) * new Vector2(arrowForce, 0));
         startGenerator.enableJoints(true);
         // Reparenting to the Canvas lets the limbs fall free of the character root, which may
         // itself be destroyed.
@@ -126,11 +126,11 @@ public class StickmanArcherController : MonoBehaviour {
 		return (Random.Range (0, 100) % 2 == 0) ? 1 : -1;
 	}
 
-	public void shot(float chargeSpeed, Vector3 offset) {
+	public void shot(float force, Vector3 target) {
 		if (!alive)
 			return;
-		if (chargeSpeed >= 0) {
-			bow.shot (chargeSpeed, offset);
+		if (force >= 0) {
+			bow.shot (force, target);
 			bow.pullTheBow (0);
 		}
 		idle ();

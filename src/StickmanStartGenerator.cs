@@ -27,9 +27,9 @@ public class StickmanStartGenerator : MonoBehaviour {
 		// Collisions between the body's own parts are ignored, but only for parts active at Awake
 		// time.
 		ignoreAllCollider (this.colliders);
-		updateJointLitmit ();
+		updateJointLimit ();
 		if (transform.localScale.x < 0)
-			flipJointLitmit ();
+			flipJointLimit ();
 	}
 
 	void Start()
@@ -94,7 +94,7 @@ public class StickmanStartGenerator : MonoBehaviour {
 		}
 	}
 
-	void flipJointLitmit()
+	void flipJointLimit()
 	{
 		var a = getAllTransformOfComponent (childs, typeof(HingeJoint2D));
 		foreach (var i in a) {
@@ -110,7 +110,7 @@ public class StickmanStartGenerator : MonoBehaviour {
 		flip = true;
 	}
 
-	void updateJointLitmit()
+	void updateJointLimit()
 	{
 		// flip guards both limit methods, so limits shift by the rest angle at most once; a
 		// flipped figure runs update first, then mirror.

@@ -7,16 +7,16 @@ using UnityEngine.UI;
 /// </summary>
 public class TextValueCountTo : MonoBehaviour {
     Text m_Text;
-    float m_Delay = 0;
+    float m_TimeSinceRefresh = 0;
     /// <summary>
     /// The label refreshes at most every 0.025 s, while the value keeps moving each frame.
     /// </summary>
-    float m_TimeToChangeValue = 0.025f;
-    float m_demicalPartAccountator = 0;
+    float m_RefreshInterval = 0.025f;
+    float m_CurrentValue = 0;
 
     float m_TotalTimeForChanging = 0;
     int m_NewVal = 0;
-    float m_AccountatotTotalTime;
+    float m_ElapsedTime;
 	// Use this for initialization
 	void Start () {
         m_Text = GetComponent<Text>();
@@ -24,30 +24,30 @@ public class TextValueCountTo : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        if(m_AccountatotTotalTime< m_TotalTimeForChanging)
+        if(m_ElapsedTime< m_TotalTimeForChanging)
         {
-            m_AccountatotTotalTime += Time.deltaTime;
-            if(m_AccountatotTotalTime>=m_TotalTimeForChanging)
+            m_ElapsedTime += Time.deltaTime;
+            if(m_ElapsedTime>=m_TotalTimeForChanging)
             {
-                m_demicalPartAccountator = m_NewVal;
+                m_CurrentValue = m_NewVal;
                 m_Text.text = m_NewVal.ToString();
             }
             else
             {
                 
-                var newDif = m_NewVal - m_demicalPartAccountator;
+                var gap = m_NewVal - m_CurrentValue;
                 // The time that remained before this frame, so the share is at most 1.
-                var timeRemaining = m_TotalTimeForChanging - m_AccountatotTotalTime + Time.deltaTime;
+                var timeRemaining = m_TotalTimeForChanging - m_ElapsedTime + Time.deltaTime;
                 // Closes the share of the remaining gap that this frame is of the remaining time,
                 // which lands on the target at the end.
-                m_demicalPartAccountator += newDif * (Time.deltaTime / timeRemaining);
-                m_Delay += Time.deltaTime;
-                if (m_Delay > m_TimeToChangeValue)
+                m_CurrentValue += gap * (Time.deltaTime / timeRemaining);
+                m_TimeSinceRefresh += Time.deltaTime;
+                if (m_TimeSinceRefresh > m_RefreshInterval)
                 {
-                    m_Delay -= m_TimeToChangeValue;
+                    m_TimeSinceRefresh -= m_RefreshInterval;
                     // Shown values are truncated, and the exact target is written on the final
                     // frame.
-                    m_Text.text = ((int)m_demicalPartAccountator).ToString();
+                    m_Text.text = ((int)m_CurrentValue).ToString();
                 }
             }
         }
@@ -65,11 +65,11 @@ public class TextValueCountTo : MonoBehaviour {
         // longer delay.
         yield return new WaitForSeconds(delay);
         m_TotalTimeForChanging = time;
-        m_AccountatotTotalTime = 0;
+        m_ElapsedTime = 0;
         m_NewVal = num;
-        m_Delay = 0;
+        m_TimeSinceRefresh = 0;
 
         // Starts from the text on screen, so it must already hold a plain integer.
-        m_demicalPartAccountator = int.Parse(m_Text.text);
+        m_CurrentValue = int.Parse(m_Text.text);
     }
 }
