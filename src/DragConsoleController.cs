@@ -19,14 +19,14 @@ public class DragConsoleController : MonoBehaviour {
 	public float maxForce = 400;
 
     
-    private BowController ac;
+    private BowController bow;
     #endregion
 
     #region shot
     public StickmanArcherCharacter archerCharacter;
     #endregion
 
-    #region drage console
+    #region drag console
     private RectTransform panel;
 
 	private RectTransform start;
@@ -57,7 +57,7 @@ public class DragConsoleController : MonoBehaviour {
 
 		showContent(false);
 
-        ac = archerCharacter.archer.bow;
+        bow = archerCharacter.archer.bow;
         onShootable.AddListener(archerCharacter.archer.shot);
         onDragging.AddListener(archerCharacter.archer.bowling);
         archerCharacter.health.onDie.AddListener(onStickmanArcherDie);
@@ -83,12 +83,12 @@ public class DragConsoleController : MonoBehaviour {
         Destroy(gameObject);
     }
 
-    GameObject[] getAllChildByName(GameObject[] gs, string s, bool regex = true)
+    GameObject[] getAllChildByName(GameObject[] gs, string s, bool exactly = true)
     {
         List<GameObject> l = new List<GameObject>();
         for(int i = 0; i < gs.Length; ++i)
         {
-            if (!regex ? gs[i].name.ToLower().Contains(s.ToLower()) : gs[i].name.Equals(s))
+            if (!exactly ? gs[i].name.ToLower().Contains(s.ToLower()) : gs[i].name.Equals(s))
             {
                 l.Add(gs[i]);
             }
@@ -174,18 +174,17 @@ public class DragConsoleController : MonoBehaviour {
 
 	void startDrag (Vector2 v)
 	{
-        if (!ac.isShootable())
+        if (!bow.isShootable())
         {
             return;
         }
         inDragging = true;
 
-        Vector2 v2 = v;
         if(!archerCharacter.frozen)
         {
             showContent(true);
         }
-		start1 = v2;
+		dragStart = v;
 	}
 	void Dragging (Vector2 v)
 	{
@@ -194,8 +193,7 @@ public class DragConsoleController : MonoBehaviour {
             return;
         }
 
-        Vector2 v2 = v;
-		setLine(start1, v2);
+		setLine(dragStart, v);
 	}
 
     [Serializable]
@@ -210,12 +208,11 @@ public class DragConsoleController : MonoBehaviour {
         }
         inDragging = false;
 
-        Vector2 v2 = v;
 		showContent(false);
 
-        Vector3 v3 = start1 - v2;
+        Vector2 drag = dragStart - v;
 
-        Vector2 rv = getValue((Vector2)v3);
+        Vector2 rv = getValue(drag);
         // Power rv.x runs from 0 to 1, so force runs from minForce to minForce + maxForce. With
         // the defaults, a drag of 175 gives power 0.5 and force 400.
         float force = minForce + rv.x * maxForce;
@@ -223,7 +220,7 @@ public class DragConsoleController : MonoBehaviour {
         {
             // A drag shorter than minimumDragDistance sends force -1, which the bow treats as a
             // tap and not a shot. The NaN vector carries no target.
-            onShootable.Invoke(v3.magnitude >= minimumDragDistance ? force : -1, new Vector3(float.NaN, float.NaN));
+            onShootable.Invoke(drag.magnitude >= minimumDragDistance ? force : -1, new Vector3(float.NaN, float.NaN));
         }
     }
 	#endregion
@@ -241,22 +238,22 @@ public class DragConsoleController : MonoBehaviour {
 	}
 
 	#region about draging
-	private Vector2 start1;
+	private Vector2 dragStart;
 
     private void setLine(Vector2 v1, Vector2 v2)
     {
-        Vector3 v3 = v1 - v2;
+        Vector2 v3 = v1 - v2;
         start.position = v1;
         end.position = v2;
         cLine.position = v1;
 
-        cLine.rotation = UniversalFunc.vector2toQuaternion((Vector2)v3, 0);
+        cLine.rotation = UniversalFunc.vector2toQuaternion(v3, 0);
         // The length is divided by lossyScale.x so the line spans the world distance no matter how
         // the canvas is scaled.
         cLine.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, v3.magnitude/cLine.lossyScale.x);
         animator.SetBool("shootable", v3.magnitude >= minimumDragDistance);
 
-        Vector2 rv = getValue((Vector2)v3);
+        Vector2 rv = getValue(v3);
         if (!archerCharacter.frozen && onDragging != null)
         {
             // Drags shorter than 0.1 send no aim update, so a tiny jitter does not move the bow.
@@ -283,10 +280,10 @@ public class DragConsoleController : MonoBehaviour {
         float power = Mathf.Max(0, Mathf.Min(1, (v.magnitude - minimumDragDistance) / (maximumDragDistance - minimumDragDistance)));
         float realAngle = UniversalFunc.vector2ToAngle(v);
         float center = (maximumAngle + minimumAngle) / 2;
-        float realAngle2 = UniversalFunc.offsetOfAngle((float)realAngle, (float)center) + (maximumAngle - minimumAngle) / 2;
-        float value = (realAngle2) / (maximumAngle - minimumAngle);
+        float realAngle2 = UniversalFunc.offsetOfAngle(realAngle, center) + (maximumAngle - minimumAngle) / 2;
+        float value = realAngle2 / (maximumAngle - minimumAngle);
 
-        float off = UniversalFunc.offsetOfAngle((float)realAngle, (float)center);
+        float off = UniversalFunc.offsetOfAngle(realAngle, center);
         if (off >= 0 && Mathf.Abs(value) > 1)
         {
             value = 1;
@@ -309,11 +306,11 @@ public class DragConsoleController : MonoBehaviour {
         float power = Mathf.Max(0, Mathf.Min(1, (v.magnitude - minimumDragDistance) / (maximumDragDistance - minimumDragDistance)));
         float realAngle = UniversalFunc.vector2ToAngle(v);
         float center = (maximumAngle2 + minimumAngle2) / 2;
-        float realAngle2 = UniversalFunc.offsetOfAngle((float)realAngle, (float)center) + (maximumAngle2 - minimumAngle2) / 2;
-        float value = (realAngle2) / (maximumAngle2 -  minimumAngle2);
+        float realAngle2 = UniversalFunc.offsetOfAngle(realAngle, center) + (maximumAngle2 - minimumAngle2) / 2;
+        float value = realAngle2 / (maximumAngle2 -  minimumAngle2);
 
 
-        float off = UniversalFunc.offsetOfAngle((float)realAngle, (float)center);
+        float off = UniversalFunc.offsetOfAngle(realAngle, center);
         if (off < 0 && Mathf.Abs(value) > 1)
         {
             value = 1;

@@ -25,8 +25,6 @@ public class GameOverMenuController : MonoBehaviour {
         this.audioSource.Stop();
     }
 
-    public static Vector2 hehe;
-
     // Set value with parameters
     public void setValue(int score, int best, int coin)
     {
@@ -37,7 +35,7 @@ public class GameOverMenuController : MonoBehaviour {
         scoreText.text = score.ToString();
         // Shows the higher of score and best, because the stored best passed in may predate this
         // run.
-        bestText.text = (Mathf.Max(score, best)).ToString();
+        bestText.text = Mathf.Max(score, best).ToString();
         coinText.text = coin.ToString();
         Transform firework = this.transform.Find("Firework");
 

@@ -15,7 +15,7 @@ public class HealthItemController : ItemInterface {
 		triggerEnterExitCallback.onTriggerEnter.AddListener (onHealthItemCollide);
 	}
 		
-	public void onHealthItemCollide(GameObject firerItem, Collider2D collider2D) {
+	public void onHealthItemCollide(GameObject item, Collider2D collider2D) {
 
 		StickmanArcherCharacter stickmanArcherCharacter = UniGOFunc.getParent (collider2D.transform, typeof(StickmanArcherCharacter)).GetComponent<StickmanArcherCharacter> ();
 

@@ -65,12 +65,12 @@ public class ItemPanelButton : MonoBehaviour {
     bool isShow()
     {
         // The key is 1 when missing, so a new player starts with the panel open.
-        return PlayerPrefs.GetInt(m_key, 1) == 1 ? true : false;
+        return PlayerPrefs.GetInt(m_key, 1) == 1;
     }
 
     void setShow(bool isShow)
     {
-        PlayerPrefs.SetInt(m_key, isShow == false ? 0 : 1);
+        PlayerPrefs.SetInt(m_key, isShow ? 1 : 0);
         // Saved immediately so the state survives a crash or kill.
         PlayerPrefs.Save();
     }

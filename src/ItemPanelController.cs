@@ -138,8 +138,8 @@ public class ItemPanelController : MonoBehaviour {
 
     void updateCoinUI()
     {
-        var gameController = FindObjectsOfType<CoinController>();
-        foreach (var e in gameController)
+        var coinControllers = FindObjectsOfType<CoinController>();
+        foreach (var e in coinControllers)
         {
             e.updateUI();
         }
@@ -147,8 +147,8 @@ public class ItemPanelController : MonoBehaviour {
 
     void notEnoughCoin()
     {
-        var gameController = FindObjectsOfType<CoinController>();
-        foreach (var e in gameController)
+        var coinControllers = FindObjectsOfType<CoinController>();
+        foreach (var e in coinControllers)
         {
             // A shake of 8 units for 0.5 s on every counter signals too few coins.
             iTween.ShakePosition(e.gameObject, new Vector2(8, 8), 0.5f);
@@ -217,8 +217,6 @@ public class ItemPanelController : MonoBehaviour {
         var numTxt = item.Find("number/text").GetComponent<Text>();
         numTxt.text = num.ToString();
         var icon = item.Find("icon").GetComponent<Image>();
-        var panel = item.GetComponent<Image>();
-        var panelNum = item.Find("number").GetComponent<Image>();
         var lurch = item.GetComponent<ButtonLurchController>();
         // At zero or below, the button is dimmed to alpha 0.3 and its bounce and sound are turned
         // off.
@@ -250,9 +248,9 @@ public class ItemPanelController : MonoBehaviour {
         // Children are toggled only while the Animator's "show" is false; otherwise the call does
         // nothing.
         if(!GetComponent<Animator>().GetBool("show"))
-        foreach (Transform transform in this.transform)
+        foreach (Transform child in transform)
         {
-           transform.gameObject.SetActive(active);
+           child.gameObject.SetActive(active);
         }
     }
 

@@ -88,8 +88,8 @@ public class ItemShopController : MonoBehaviour
 
     void notEnoughCoin()
     {
-        var gameController = FindObjectsOfType<CoinController>();
-        foreach (var e in gameController)
+        var coinControllers = FindObjectsOfType<CoinController>();
+        foreach (var e in coinControllers)
         {
             iTween.ShakePosition(e.gameObject, new Vector2(8, 8), 0.5f);
         }
@@ -100,13 +100,13 @@ public class ItemShopController : MonoBehaviour
     /// </summary>
     void updateCoinUI()
     {
-        var shopController = FindObjectsOfType<ItemPanelController>();
-        foreach (var e in shopController)
+        var itemPanels = FindObjectsOfType<ItemPanelController>();
+        foreach (var e in itemPanels)
         {
             e.updateUI();
         }
-        var gameController = FindObjectsOfType<CoinController>();
-        foreach (var e in gameController)
+        var coinControllers = FindObjectsOfType<CoinController>();
+        foreach (var e in coinControllers)
         {
             e.updateUI();
         }

@@ -40,18 +40,17 @@ public class ItemSpawnController : MonoBehaviour {
 		}
 		RectTransform parent = GetComponent<RectTransform> ();
 		RectTransform rect = item.GetComponent<RectTransform> ();
-		Vector2 partentMin = parent.TransformPoint (parent.rect.min);
-		Vector2 partentMax = parent.TransformPoint (parent.rect.max);
+		Vector2 parentMin = parent.TransformPoint (parent.rect.min);
+		Vector2 parentMax = parent.TransformPoint (parent.rect.max);
 		Vector2 rectMin = rect.TransformPoint (rect.rect.min);
 		Vector2 rectMax = rect.TransformPoint (rect.rect.max);
-		Vector2 rectPos = rect.TransformPoint (new Vector2(0, 0));
+		Vector2 rectPos = rect.TransformPoint (Vector2.zero);
 		// x is chosen so the item's left and right edges stay inside the parent's width.
-		float x = Random.Range (partentMin.x + (rectPos.x - rectMin.x), partentMax.x + (rectPos.x - rectMax.x));
+		float x = Random.Range (parentMin.x + (rectPos.x - rectMin.x), parentMax.x + (rectPos.x - rectMax.x));
 		// y places the item's bottom edge on the parent's top edge, so it enters from above.
-		float y = partentMax.y + (rectPos.y - rectMin.y);
+		float y = parentMax.y + (rectPos.y - rectMin.y);
 
-		Transform iobject = UniGOFunc.Instantiate (item, new Vector2 (x, y), Quaternion.identity, transform);
-		return iobject;
+		return UniGOFunc.Instantiate (item, new Vector2 (x, y), Quaternion.identity, transform);
 	}
 
 }

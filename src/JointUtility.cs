@@ -131,8 +131,8 @@ public static class JointUtility
 	}
 
 	public static void applyJoints(GameObject gameObject,StickmanJoint[] joints){
-		GameObject[] childrens = UniGOFunc. getAllChildren (gameObject);
-		foreach(GameObject g in childrens){
+		GameObject[] children = UniGOFunc. getAllChildren (gameObject);
+		foreach(GameObject g in children){
 			var joint = g.GetComponent<HingeJoint2D> ();
 			if (joint == null)
 				continue;
@@ -156,9 +156,9 @@ public static class JointUtility
 		return null;
 	}
 
-	public static StickmanJoint[] getAllJoint(GameObject[] childrens,string childTransform=null){
+	public static StickmanJoint[] getAllJoint(GameObject[] children,string childTransform=null){
 		var stickmanJoints = new List<StickmanJoint> ();
-		foreach(GameObject g in childrens){
+		foreach(GameObject g in children){
 			var joint = g.GetComponent<HingeJoint2D> ();
 			if (joint == null)
 				continue;

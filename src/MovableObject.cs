@@ -14,8 +14,6 @@ public class MovableObject : MonoBehaviour {
 			pointList [i] = points.GetChild (i);
 		}
 
-		// time is computed but unused; the first move uses speed instead.
-		float time = (transform.position - pointList [0].position).magnitude / speed;
 		// First moves straight to the first point, then move() runs the whole path on completion.
 		iTween.MoveTo (gameObject, iTween.Hash ("position", pointList [0].position, "movetopath", false, "speed", speed, "easeType", "linear", "oncomplete", "move"));
 

@@ -97,7 +97,7 @@ public class PlayingSceneController : MonoBehaviour
         if (!playing)
             return;
         this.score += score;
-        this.scorePart.addScore(score, new Vector2(0f, 0f));
+        this.scorePart.addScore(score, Vector2.zero);
 
         // Each threshold uses ==, so it fires only when the score lands exactly on it; adding more
         // than one point at once could skip a stage.
@@ -122,7 +122,6 @@ public class PlayingSceneController : MonoBehaviour
         }
 
         //change AI
-        // STAGE ONE
 
         if(this.score == 4)
         {
@@ -172,9 +171,9 @@ public class PlayingSceneController : MonoBehaviour
         MovableObject movable = targetMove.gameObject.AddComponent<MovableObject>();
         movable.speed = 120f;
         movable.loopType = iTween.LoopType.pingPong;
-        Transform others = targetMove.transform.parent.Find("StickmanMovePoint");
-        others.position = new Vector3(targetMove.transform.position.x, others.position.y, others.position.z);
-        movable.points = others;
+        Transform movePoint = targetMove.transform.parent.Find("StickmanMovePoint");
+        movePoint.position = new Vector3(targetMove.transform.position.x, movePoint.position.y, movePoint.position.z);
+        movable.points = movePoint;
     }
 
     //if player die
@@ -213,8 +212,6 @@ public class PlayingSceneController : MonoBehaviour
     {
         this.barrierPanel.GetComponent<Animator>().SetBool("Rotate", false);
     }
-
-    // ----------------------- START ---------------------------
 
     // back to start menu
     public void toStartMenu()
@@ -258,7 +255,6 @@ public class PlayingSceneController : MonoBehaviour
         this.gameOverMenu.gameObject.SetActive(true);
     }
 
-    // this for other works
     public Transform find(string path)
     {
         // Returns the first match across all canvases, or null when none has the path.
@@ -333,21 +329,21 @@ public class PlayingSceneController : MonoBehaviour
     /// Layout is copied only when origin has a RectTransform; position, rotation and scale are
     /// always copied.
     /// </summary>
-    private static void updateSameSize(Transform origin, Transform you)
+    private static void updateSameSize(Transform origin, Transform target)
     {
-        RectTransform backgroundRect = origin.GetComponent<RectTransform>();
-        RectTransform rect = you.GetComponent<RectTransform>();
-        if (backgroundRect != null)
+        RectTransform originRect = origin.GetComponent<RectTransform>();
+        RectTransform rect = target.GetComponent<RectTransform>();
+        if (originRect != null)
         {
-            rect.offsetMax = backgroundRect.offsetMax;
-            rect.offsetMin = backgroundRect.offsetMin;
-            rect.anchorMin = backgroundRect.anchorMin;
-            rect.anchorMax = backgroundRect.anchorMax;
+            rect.offsetMax = originRect.offsetMax;
+            rect.offsetMin = originRect.offsetMin;
+            rect.anchorMin = originRect.anchorMin;
+            rect.anchorMax = originRect.anchorMax;
             
         }
-        you.position = origin.position;
-        you.localRotation = origin.localRotation;
-        you.localScale = origin.localScale;
+        target.position = origin.position;
+        target.localRotation = origin.localRotation;
+        target.localScale = origin.localScale;
     }
 
     public void shareButton()

@@ -38,15 +38,15 @@ public class ShopCoinController : MonoBehaviour
     {
         // Kept for the purchase callback and addCoin, which need the pack's text and preview
         // position.
-        m_btnTransform = buttonTransform.transform;
-        UnityEvent unityAction = new UnityEvent();
-        unityAction.AddListener(()=>{
+        m_btnTransform = buttonTransform;
+        UnityEvent onPurchased = new UnityEvent();
+        onPurchased.AddListener(()=>{
             // The amount is the pack's label, so that label must hold a plain integer.
             addCoin(int.Parse(m_btnTransform.Find("Preview/NumberOfCoin").GetComponent<Text>().text));
 
         });
         // The pack's sibling order selects which product is bought.
-        GlobalFunction.purchase(buttonTransform.transform.GetSiblingIndex(), unityAction);
+        GlobalFunction.purchase(buttonTransform.GetSiblingIndex(), onPurchased);
     }
 
 
@@ -54,10 +54,10 @@ public class ShopCoinController : MonoBehaviour
     {
         // Saved before any counter refresh, because counters read the stored total.
         GamePref.addCoin(num);
-        var gameController =FindObjectOfType(typeof(CoinController)) as CoinController;
-        if(gameController != null)
+        var coinController = FindObjectOfType<CoinController>();
+        if(coinController != null)
         {
-            gameController.updateUI();
+            coinController.updateUI();
         }
         // Count for 1.5 s, then resize the label to fit the final number.
         updateCoinUI(1.5f, 0.6f);

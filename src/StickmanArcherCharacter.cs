@@ -92,8 +92,8 @@ public class StickmanArcherCharacter : MonoBehaviour {
 	public bool forceUseItem = true;
 	void OnArrowTriggerEnter(GameObject obj, Collider2D col) {
 		if (col.GetComponent<HealthItemController> ()) {
-			var _health = col.GetComponent<HealthItemController> ();
-			_health.setOwner (gameObject);
+			var healthItem = col.GetComponent<HealthItemController> ();
+			healthItem.setOwner (gameObject);
 			// A HealthItemController pickup always refills by the full maximumHealth and is kept
 			// for its new owner rather than destroyed.
 			addHealth (health.maximumHealth);
@@ -130,11 +130,11 @@ public class StickmanArcherCharacter : MonoBehaviour {
 		}
 	}
 
-	void beHitSoundPlay(bool d = false) {
+	void beHitSoundPlay(bool dying = false) {
 		if (!archer.alive)
 			return;
 		mySource.time = 0;
-		mySource.clip = d? dieClip: behit;
+		mySource.clip = dying? dieClip: behit;
 		mySource.Play ();
 	}
 
@@ -142,16 +142,15 @@ public class StickmanArcherCharacter : MonoBehaviour {
 	{
 		if (!archer.alive)
 			return false;
-		bool r = false;
-		var b = FindObjectsOfType<StickmanArcherCharacter> ();
-		foreach (var i in b) {
+		bool frozeAny = false;
+		foreach (var i in FindObjectsOfType<StickmanArcherCharacter> ()) {
 			// Only characters with a different tag are rivals, so teammates sharing a tag are
 			// never frozen.
 			if (i != this && !i.tag.Equals(tag))
 				if (i.addFreeze (force))
-					r = true;
+					frozeAny = true;
 		}
-		return r;
+		return frozeAny;
 	}
 
 	private object lockObj = new object();
@@ -193,9 +192,9 @@ public class StickmanArcherCharacter : MonoBehaviour {
 			return false;
 		health.addHealth (hp);
 
-		var hua = UniGOFunc.Instantiate (healthUpAnimation, UniGOFunc.getParent (transform, typeof(Canvas)));
-		hua.position = archer.transform.TransformPoint( new Vector2 (archer.rectTransform.rect.center.x, archer.rectTransform.rect.max.y));
-		GameObject.Destroy (hua.gameObject, 5f);
+		var healthUp = UniGOFunc.Instantiate (healthUpAnimation, UniGOFunc.getParent (transform, typeof(Canvas)));
+		healthUp.position = archer.transform.TransformPoint( new Vector2 (archer.rectTransform.rect.center.x, archer.rectTransform.rect.max.y));
+		GameObject.Destroy (healthUp.gameObject, 5f);
 		return true;
 	}
 
@@ -224,8 +223,8 @@ public class StickmanArcherCharacter : MonoBehaviour {
 
 			RectTransform bloodObj = UniGOFunc.Instantiate (blood, col.contacts [0].point, Quaternion.identity, col.collider.transform);
 			BloodController bl = bloodObj.GetComponent<BloodController> ();
-			bl.transform.rotation = Quaternion.FromToRotation (new Vector2 (1, 0), 
-				(float)(archer.transform.localScale.x < 0 ? 1 : -1) * col.relativeVelocity);
+			bl.transform.rotation = Quaternion.FromToRotation (Vector2.right, 
+				(archer.transform.localScale.x < 0 ? 1 : -1) * col.relativeVelocity);
 			// The lethal check uses health before this hit's damage is applied below, so the
 			// blood, sound and death order stays consistent.
 			bl.duration = (health.currentHealth - damage <= 0) ? 0.13f : 0.12f;
@@ -291,7 +290,7 @@ public class StickmanArcherCharacter : MonoBehaviour {
 		}
 		// A negative destroyDelay keeps the body in the scene.
 		if (destroyDelay >= 0)
-			GameObject.Destroy (transform.gameObject, destroyDelay);
+			GameObject.Destroy (gameObject, destroyDelay);
 	}
 
 	void destroyComponent(Type type)

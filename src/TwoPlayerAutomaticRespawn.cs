@@ -43,14 +43,14 @@ public class TwoPlayerAutomaticRespawn : MonoBehaviour {
 		}
 	}
 
-	IEnumerator setLayer(GameObject go, int lay, float time){
-		int layerTemp = go.layer;
+	IEnumerator setLayer(GameObject go, int layer, float time){
+		int oldLayer = go.layer;
 		if (go != null) {
-			go.layer = lay;
+			go.layer = layer;
 		}
 		yield return new WaitForSeconds (time);
 		if (go != null) {
-			go.layer = layerTemp;
+			go.layer = oldLayer;
 		}
 	}
 
@@ -80,9 +80,8 @@ public class TwoPlayerAutomaticRespawn : MonoBehaviour {
 
 	Vector2 getRandomPosition(RectTransform parent, RectTransform child){
 		var offSet = child.TransformVector (child.rect.size/2);
-		Vector2 minAcceptableDistance = parent.TransformPoint (parent.rect.min) + offSet;
-		Vector2 maxAcceptableDistance = parent.TransformPoint (parent.rect.max) - offSet;
-		Vector3 targetPosition = new Vector2 (UnityEngine.Random.Range (minAcceptableDistance.x, maxAcceptableDistance.x), UnityEngine.Random.Range (minAcceptableDistance.y, maxAcceptableDistance.y));
-		return targetPosition;
+		Vector2 minPosition = parent.TransformPoint (parent.rect.min) + offSet;
+		Vector2 maxPosition = parent.TransformPoint (parent.rect.max) - offSet;
+		return new Vector2 (UnityEngine.Random.Range (minPosition.x, maxPosition.x), UnityEngine.Random.Range (minPosition.y, maxPosition.y));
 	}
 }

@@ -38,7 +38,7 @@ public class TwoPlayerController : MonoBehaviour {
 			return;
 		}
 		scoreA += score;
-		scoreBarA.addScore (score, new Vector2 (0, 0));
+		scoreBarA.addScore (score, Vector2.zero);
 		updateMaxScore (scoreA);
 	}
 
@@ -47,7 +47,7 @@ public class TwoPlayerController : MonoBehaviour {
 			return;
 		}
 		scoreB += score;
-		scoreBarB.addScore (score, new Vector2 (0, 0));
+		scoreBarB.addScore (score, Vector2.zero);
 		updateMaxScore (scoreB);
 	}
 
@@ -84,7 +84,7 @@ public class TwoPlayerController : MonoBehaviour {
 	public void gameOver(){
 		PlayingSceneController.playing = false;
 		gameOverMenu = GameObject.Find ("Canvas2/Content/GameOverMenu").transform;
-		var title = gameOverMenu.Find ("Title").GetComponent<UnityEngine.UI.Text> ();
+		var title = gameOverMenu.Find ("Title").GetComponent<Text> ();
 		var right = gameOverMenu.Find ("Param/RightPlayer");
 		var left = gameOverMenu.Find ("Param/LeftPlayer");
 		right.Find ("value").GetComponent<Text> ().text = scoreB.ToString ();
