@@ -242,18 +242,18 @@ public class DragConsoleController : MonoBehaviour {
 
     private void setLine(Vector2 v1, Vector2 v2)
     {
-        Vector2 v3 = v1 - v2;
+        Vector2 drag = v1 - v2;
         start.position = v1;
         end.position = v2;
         cLine.position = v1;
 
-        cLine.rotation = UniversalFunc.vector2toQuaternion(v3, 0);
+        cLine.rotation = UniversalFunc.vector2toQuaternion(drag, 0);
         // The length is divided by lossyScale.x so the line spans the world distance no matter how
         // the canvas is scaled.
-        cLine.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, v3.magnitude/cLine.lossyScale.x);
-        animator.SetBool("shootable", v3.magnitude >= minimumDragDistance);
+        cLine.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, drag.magnitude/cLine.lossyScale.x);
+        animator.SetBool("shootable", drag.magnitude >= minimumDragDistance);
 
-        Vector2 rv = getValue(v3);
+        Vector2 rv = getValue(drag);
         if (!archerCharacter.frozen && onDragging != null)
         {
             // Drags shorter than 0.1 send no aim update, so a tiny jitter does not move the bow.
